@@ -1,0 +1,24 @@
+/*
+ * Carries the HoleType of the grid row a user selected to HoleSelected subscribers, read-only
+ * through Hole.
+ */
+using System;
+
+namespace Landarex.AddIn
+{
+    public class HoleSelectedEventArgs : EventArgs
+    {
+        private CyveVik.HoleType h;
+        public CyveVik.HoleType Hole
+        {
+            get
+            {
+                return h;
+            }
+        }
+        public HoleSelectedEventArgs(CyveVik.HoleType hole)
+        {
+            this.h = hole;
+        }
+    }
+}

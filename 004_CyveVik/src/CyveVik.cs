@@ -1,0 +1,1730 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using ClassDefinitions;
+using CustomerDataLandarex_DataInterface;
+using RevitUtilitiesLib;
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+
+namespace CyveVik
+{
+    public static class CyveVik
+    {
+        public static WallType NewWallType(ExternalCommandData commandDat, string apppath, string familytypename, ArrayList paramlist, string insulationName, double insulationThickness = 100, Wall selectedwall = null)
+        {
+            global::Autodesk.Revit.DB.Document document = commandDat.Application.ActiveUIDocument.Document;
+            UIApplication uiApplication = commandDat.Application;
+            string text = familytypename;
+            if (!string.IsNullOrEmpty(insulationName))
+            {
+                // The type name carries the insulation. For example, "L24" with "Wool" at 100
+                // becomes "L24+Wool_100". Each insulation and thickness pairing therefore gets its
+                // own wall type.
+                text = string.Concat(text, "+", insulationName, "_", insulationThickness.ToString());
+            }
+            WallType result = CheckForExistingWallType(text, uiApplication);
+            using (Transaction transaction = new Transaction(document))
+            {
+                transaction.Start("NewWallType and params set");
+                if (result != null && result != null)
+                {
+                    // An existing type with this name is reused as is: only the selected wall is
+                    // retyped, and the parameter values are not written again.
+                    selectedwall?.ChangeTypeId(result.Id);
+                }
+                else
+                {
+                    if (selectedwall == null)
+                    {
+                        // Without a selected wall, the new type is duplicated from "Wall 1". That
+                        // type is copied in from SLBT_szablon.rte when the project lacks it.
+                        result = CheckForExistingWallType("Wall 1", uiApplication);
+                        if (result == null)
+                        {
+                            LoadWallType(document, Path.Combine(apppath, "SLBT_szablon.rte"));
+                            result = CheckForExistingWallType("Wall 1", uiApplication);
+                        }
+                    }
+                    else
+                    {
+                        // With a selected wall, the wall's current type is the duplication source,
+                        // so its other properties carry over.
+                        result = selectedwall.WallType;
+                    }
+                    global::Autodesk.Revit.DB.ElementType elementType = result.Duplicate(text);
+                    WallType wallType = elementType as WallType;
+                    Guid.TryParse("8a714645-bbd0-40d2-adb1-376fbc530c4b", out var result2);
+                    // Presence of this one shared parameter is taken to mean the project
+                    // parameters are already bound. Otherwise every binding is created before
+                    // values are written.
+                    if (elementType.get_Parameter(result2) == null)
+                    {
+                        AddParameters(apppath, uiApplication, paramlist);
+                    }
+                    // The layer structure is rebuilt before parameter values are set.
+                    ModifyWallStructure(wallType, uiApplication, paramlist, insulationName, insulationThickness, Path.Combine(apppath, "SLBT_szablon.rte"));
+                    foreach (Param param in paramlist)
+                    {
+                        Parameter parameter = elementType.get_Parameter(param.ParameterId);
+                        if (parameter != null)
+                        {
+                            double num;
+                            switch (parameter.StorageType)
+                            {
+                                case StorageType.String:
+                                    parameter.Set(param.Value);
+                                    break;
+                                case StorageType.Double:
+                                    {
+                                        double num3 = 0.0;
+                                        if (new string[7] { "4b014338-15da-4e69-8a30-d7a9552a660f", "f8928802-cad8-4253-a305-04aaf9132a07", "230194dd-5840-4e71-b719-66b3ccec237c", "0e396cee-1887-4ffe-b5bc-988eadf210ce", "615a1211-d298-465a-bd32-4355979687ab", "31f4b3bd-9efb-4399-9920-92e48c335903", "0875e8ea-a79b-484e-a23f-288c8c7d62f2" }.Contains(param.ParameterId.ToString()))
+                                        {
+                                            // These parameters are always treated as millimetres,
+                                            // whatever unit the parameter itself displays. For
+                                            // example, "250" is stored as 250 / 304.8 = 0.820.
+                                            num3 = Convert.ToDouble(param.Value) / ImperialDutRatio(DisplayUnitType.DUT_MILLIMETERS);
+                                        }
+                                        else if (new string[1] { "6a995efd-270f-42d4-b5ad-fb91b9c3a6dc" }.Contains(param.ParameterId.ToString()))
+                                        {
+                                            num3 = Convert.ToDouble(param.Value) / ImperialDutRatio((DisplayUnitType)189);
+                                        }
+                                        else
+                                        {
+                                            // All other doubles use the parameter's own display
+                                            // unit. A unit missing from ImperialDutRatio gives a
+                                            // ratio of 1, so the value is stored as typed.
+                                            double num2 = ImperialDutRatio(parameter.DisplayUnitType);
+                                            num3 = Convert.ToDouble(param.Value) / num2;
+                                        }
+                                        parameter.Set(num3);
+                                        break;
+                                    }
+                                case StorageType.Integer:
+                                    // Convert.ToInt32 throws on text that is not a whole number,
+                                    // and the transaction is then abandoned uncommitted.
+                                    num = Convert.ToInt32(param.Value);
+                                    parameter.Set(num);
+                                    break;
+                                case StorageType.ElementId:
+                                    {
+                                        FilteredElementCollector filteredElementCollector = new FilteredElementCollector(document).OfClass(typeof(Material));
+                                        IEnumerable<Material> source = filteredElementCollector.ToElements().Cast<Material>();
+                                        // Materials are matched by exact name. With no match, the
+                                        // parameter keeps its value. A failing Set is ignored.
+                                        IEnumerable<Material> source2 = source.Where((Material materialElement) => materialElement.Name == param.Value);
+                                        Material material = null;
+                                        if (source2.Count() > 0)
+                                        {
+                                            material = source2.First();
+                                            try
+                                            {
+                                                parameter.Set(material.Id);
+                                            }
+                                            catch
+                                            {
+                                            }
+                                        }
+                                        break;
+                                    }
+                                default:
+                                    parameter.Set(param.Value);
+                                    break;
+                            }
+                        }
+                    }
+                    result = wallType;
+                    selectedwall?.ChangeTypeId(result.Id);
+                }
+                transaction.Commit();
+                return result;
+            }
+        }
+
+        private static Element FindType(Document _document, string name, bool first = true, Type type = null)
+        {
+            if (type == null)
+            {
+                type = typeof(WallType);
+            }
+            IEnumerable<Element> enumerable = from wt in new FilteredElementCollector(_document).OfClass(type)
+                                              where wt.Name.Equals(name)
+                                              select wt;
+            if (enumerable.Count() == 0)
+            {
+                return null;
+            }
+            return enumerable.ElementAt(0);
+        }
+
+        /// <summary>
+        /// Copies the wall types named "Wall 1" from the template into the document. Nothing is
+        /// copied when there is no match.
+        /// </summary>
+        private static void LoadWallType(Document Document, string path)
+        {
+            string elementName = "Wall 1";
+            Document document = Document.Application.OpenDocumentFile(path);
+            FilteredElementCollector filteredElementCollector = new FilteredElementCollector(document).OfClass(typeof(WallType));
+            List<ElementId> list = new List<ElementId>();
+            foreach (Element item in filteredElementCollector)
+            {
+                if (string.IsNullOrWhiteSpace(elementName) || item.Name.Equals(elementName))
+                {
+                    list.Add(item.Id);
+                }
+            }
+            CopyPasteOptions options = new CopyPasteOptions();
+            if (list.Count > 0)
+            {
+                global::Autodesk.Revit.DB.ElementTransformUtils.CopyElements(document, list, Document, Transform.Identity, options);
+            }
+        }
+
+        /// <summary>
+        /// Copies materials named name from the template document. A blank name copies every
+        /// material. Returns the first copied id, or null when nothing matched.
+        /// </summary>
+        private static ElementId LoadMaterialType(Document Document, string path, string name)
+        {
+            Document document = Document.Application.OpenDocumentFile(path);
+            FilteredElementCollector filteredElementCollector = new FilteredElementCollector(document).OfClass(typeof(Material));
+            List<ElementId> list = new List<ElementId>();
+            foreach (Element item in filteredElementCollector)
+            {
+                if (string.IsNullOrWhiteSpace(name) || item.Name.Equals(name))
+                {
+                    list.Add(item.Id);
+                }
+            }
+            CopyPasteOptions options = new CopyPasteOptions();
+            if (list.Count > 0)
+            {
+                return global::Autodesk.Revit.DB.ElementTransformUtils.CopyElements(document, list, Document, Transform.Identity, options).First();
+            }
+            return null;
+        }
+
+        private static WallType CheckForExistingWallType(string newWallTypeName, UIApplication uiApplication)
+        {
+            IEnumerable<WallType> enumerable = from WallType in new FilteredElementCollector(uiApplication.ActiveUIDocument.Document).OfClass(typeof(WallType))
+                                               where WallType.Name.Equals(newWallTypeName)
+                                               select WallType as global::Autodesk.Revit.DB.WallType;
+            if (enumerable.Count() == 0)
+            {
+                return null;
+            }
+            return enumerable.ElementAt(0);
+        }
+
+        /// <summary>
+        /// Returns -1 for walls whose type has no compound structure.
+        /// </summary>
+        private static int LayersCount(this Wall wall)
+        {
+            CompoundStructure compoundStructure = wall.WallType.GetCompoundStructure();
+            if (compoundStructure == null)
+            {
+                return -1;
+            }
+            return compoundStructure.LayerCount;
+        }
+
+        /// <summary>
+        /// Replaces every layer of the type: an optional insulation layer, which becomes the single
+        /// interior shell layer, followed by one structural core layer. Thickness and material come
+        /// from paramlist. If paramlist lacks them, they default to 100 mm and "material landarex".
+        /// Materials missing from the project are copied from the template file.
+        /// </summary>
+        private static void ModifyWallStructure(WallType wallType, UIApplication app, ArrayList paramlist, string insulationName, double insulationThickness, string path)
+        {
+            global::Autodesk.Revit.DB.Document document = app.ActiveUIDocument.Document;
+            CompoundStructure compoundStructure = wallType.GetCompoundStructure();
+            IList<CompoundStructureLayer> list = compoundStructure.GetLayers();
+            Guid.TryParse("4b014338-15da-4e69-8a30-d7a9552a660f", out var result);
+            double val = 100.0;
+            Guid.TryParse("0a1819c5-904b-4cf4-9c26-0ab4af442390", out var result2);
+            string text = "material landarex";
+            foreach (Param param in paramlist)
+            {
+                if (param.ParameterId == result)
+                {
+                    val = Convert.ToDouble(param.Value);
+                }
+                if (param.ParameterId == result2)
+                {
+                    text = param.Value;
+                }
+            }
+            // The existing layers are discarded, so nothing from the source type's structure
+            // survives.
+            list.Clear();
+            Element element = null;
+            ElementId materialId = null;
+            CompoundStructureLayer compoundStructureLayer = null;
+            int shellLayersInside = 0;
+            if (!string.IsNullOrEmpty(insulationName))
+            {
+                element = FindType(document, insulationName, first: true, typeof(Material));
+                if (element == null)
+                {
+                    materialId = LoadMaterialType(document, path, insulationName);
+                }
+                else
+                {
+                    materialId = element.Id;
+                }
+                // Insulation thickness is in millimetres. For example, 100 mm gives 0.328.
+                compoundStructureLayer = new CompoundStructureLayer(insulationThickness / ImperialDutRatio(DisplayUnitType.DUT_MILLIMETERS), MaterialFunctionAssignment.Insulation, materialId);
+                list.Add(compoundStructureLayer);
+                shellLayersInside = 1;
+            }
+            element = FindType(document, text, first: true, typeof(Material));
+            if (element == null)
+            {
+                materialId = LoadMaterialType(document, path, text);
+            }
+            else
+            {
+                materialId = element.Id;
+            }
+            compoundStructureLayer = new CompoundStructureLayer(val / ImperialDutRatio(DisplayUnitType.DUT_MILLIMETERS), MaterialFunctionAssignment.Structure, materialId);
+            list.Add(compoundStructureLayer);
+            compoundStructure.SetLayers(list);
+            // One interior shell layer marks the insulation as outside the core. Zero is used when
+            // there is no insulation.
+            compoundStructure.SetNumberOfShellLayers(ShellLayerType.Interior, shellLayersInside);
+            compoundStructure.SetNumberOfShellLayers(ShellLayerType.Exterior, 0);
+            // An invalid structure throws with every error joined line by line. The caller's
+            // transaction then ends uncommitted.
+            if (!compoundStructure.IsValid(app.ActiveUIDocument.Document, out var errors, out var swaps))
+            {
+                throw new Exception(string.Join("\n", (from x in errors select x.Key + " -> " + x.Value).ToArray()));
+            }
+            wallType.SetCompoundStructure(compoundStructure);
+        }
+
+        private static void AddParameters(string apppath, UIApplication uiApplication, ArrayList paramlist, params global::Autodesk.Revit.DB.Category[] additionalCategories)
+        {
+            Autodesk.Revit.DB.Document document = uiApplication.ActiveUIDocument.Document;
+            DefinitionFile definitionFile = document.Application.OpenSharedParameterFile();
+            string fileName = Path.Combine(apppath, "SOLBETsharedparametersfile.txt");
+            // Points the application at the add-in's shared parameter file whenever another file
+            // or none is set. The setting stays on the application after this call.
+            if (definitionFile == null || uiApplication.Application.SharedParametersFilename != fileName)
+            {
+                uiApplication.Application.SharedParametersFilename = fileName;
+                definitionFile = uiApplication.Application.OpenSharedParameterFile();
+            }
+            CategorySet categorySet = uiApplication.Application.Create.NewCategorySet();
+            CategorySet categorySet2 = uiApplication.Application.Create.NewCategorySet();
+            Autodesk.Revit.DB.Category category = global::Autodesk.Revit.DB.Category.GetCategory(document, BuiltInCategory.OST_Walls);
+            Autodesk.Revit.DB.Category item = document.Settings.Categories[BuiltInCategory.OST_StructuralFraming];
+            categorySet.Insert(category);
+            categorySet.Insert(item);
+            categorySet2.Insert(category);
+            foreach (DefinitionGroup group in definitionFile.Groups)
+            {
+                foreach (Autodesk.Revit.DB.ExternalDefinition definition in group.Definitions)
+                {
+                    // SLBT_Beams_m2 is bound as an instance parameter on walls only. The continue
+                    // means it is never bound again through paramlist.
+                    if (definition.Name == "SLBT_Beams_m2")
+                    {
+                        BuiltInParameterGroup builtInParameterGroup = BuiltInParameterGroup.INVALID;
+                        RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, categorySet2, builtInParameterGroup, inst: true);
+                        continue;
+                    }
+                    foreach (Param param in paramlist)
+                    {
+                        // Parameters with RevitGroupId 0 are never bound.
+                        if (!(param.ParameterId == definition.GUID) || param.RevitGroupId == 0)
+                        {
+                            continue;
+                        }
+                        int num = param.RevitGroupId;
+                        // A RevitGroupId above 900 selects the walls and framing category set. The
+                        // 900 is removed to get the group number. For example, 903 binds to both
+                        // sets in group 3, and 3 binds to walls only.
+                        if (param.RevitGroupId > 900)
+                        {
+                            num -= 900;
+                        }
+                        BuiltInParameterGroup parameterGroup = BuiltInParameterGroup.INVALID;
+                        switch (num)
+                        {
+                            case 1:
+                                parameterGroup = (BuiltInParameterGroup)(-5000175);
+                                break;
+                            case 2:
+                                parameterGroup = (BuiltInParameterGroup)(-5000100);
+                                break;
+                            case 3:
+                                parameterGroup = (BuiltInParameterGroup)(-5000174);
+                                break;
+                            case 4:
+                                parameterGroup = (BuiltInParameterGroup)(-5000104);
+                                break;
+                            case 5:
+                                parameterGroup = BuiltInParameterGroup.INVALID;
+                                break;
+                            case 6:
+                                parameterGroup = (BuiltInParameterGroup)(-5000110);
+                                break;
+                            case 7:
+                                parameterGroup = (BuiltInParameterGroup)(-5000105);
+                                break;
+                            case 8:
+                                parameterGroup = (BuiltInParameterGroup)(-5000113);
+                                break;
+                            case 9:
+                                parameterGroup = (BuiltInParameterGroup)(-5000111);
+                                break;
+                            case 10:
+                                parameterGroup = (BuiltInParameterGroup)(-5000103);
+                                break;
+                            case 11:
+                                parameterGroup = (BuiltInParameterGroup)(-5000131);
+                                break;
+                            case 12:
+                                parameterGroup = (BuiltInParameterGroup)(-5000101);
+                                break;
+                            case 13:
+                                parameterGroup = (BuiltInParameterGroup)(-5000186);
+                                break;
+                            case 14:
+                                parameterGroup = (BuiltInParameterGroup)(-5000123);
+                                break;
+                            case 15:
+                                parameterGroup = (BuiltInParameterGroup)(-5000127);
+                                break;
+                            case 16:
+                                parameterGroup = (BuiltInParameterGroup)(-5000165);
+                                break;
+                            case 17:
+                                parameterGroup = (BuiltInParameterGroup)(-5000173);
+                                break;
+                            case 18:
+                                parameterGroup = (BuiltInParameterGroup)(-5000119);
+                                break;
+                            default:
+                                parameterGroup = BuiltInParameterGroup.INVALID;
+                                break;
+                        }
+                        // Type bindings are used here. Only SLBT_Beams_m2 and SLBT_BeamType are
+                        // bound per instance.
+                        if (param.RevitGroupId > 900)
+                        {
+                            RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, categorySet, parameterGroup, inst: false);
+                        }
+                        else
+                        {
+                            RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, categorySet2, parameterGroup, inst: false);
+                        }
+                    }
+                }
+            }
+        }
+
+        private static void RawCreateProjectParameterFromExistingSharedParameter(UIApplication uiApplication, string name, CategorySet cats, Autodesk.Revit.DB.BuiltInParameterGroup group, bool inst)
+        {
+            var definitionFile = uiApplication.Application.OpenSharedParameterFile();
+            if (definitionFile == null)
+            {
+                throw new Exception("No SharedParameter File!");
+            }
+            // The definition is looked up by name in every group, and the first match wins. An
+            // unknown name throws.
+            var def = definitionFile.Groups.Cast<DefinitionGroup>().SelectMany(dg => dg.Definitions.Cast<Autodesk.Revit.DB.ExternalDefinition>(), (dg, d) => new { dg, d })
+                .Where(b => b.d.Name.Equals(name)).Select(b => b.d);
+            if (def == null || def.Count() < 1)
+            {
+                throw new Exception("Invalid Name Input!");
+            }
+            var definition = def.First();
+            Autodesk.Revit.DB.Binding binding = null;
+            if (inst)
+            {
+                binding = uiApplication.Application.Create.NewInstanceBinding(cats);
+            }
+            else
+            {
+                binding = uiApplication.Application.Create.NewTypeBinding(cats);
+            }
+            var binding_map = uiApplication.ActiveUIDocument.Document.ParameterBindings;
+            // The return value of Insert is not checked, so a definition that is already bound
+            // leaves the existing binding unchanged.
+            var res = binding_map.Insert(definition,
+                                         binding, group);
+        }
+
+        public static bool LoadMaterial(ExternalCommandData commandDat, string materialName, string apppath)
+        {
+            global::Autodesk.Revit.DB.Document document = commandDat.Application.ActiveUIDocument.Document;
+            bool result = false;
+            Transaction transaction = null;
+            try
+            {
+                using (transaction = new Transaction(document))
+                {
+                    transaction.Start("AddMaterial");
+                    // Returns true only when the material was absent and was actually copied. An
+                    // existing material, no match in the template, or any exception gives false.
+                    if (FindType(document, materialName, first: true, typeof(Material)) == null && LoadMaterialType(document, Path.Combine(apppath, "SLBT_szablon.rte"), materialName) != null)
+                    {
+                        result = true;
+                    }
+                    transaction.Commit();
+                }
+                return result;
+            }
+            catch
+            {
+                return result;
+            }
+        }
+
+        public static IEnumerable<HoleType> GetWallHoles(ExternalCommandData commandDat, string apppath, List<Subgroup> beams, Wall wall = null)
+        {
+            global::Autodesk.Revit.DB.Document document = commandDat.Application.ActiveUIDocument.Document;
+            UIApplication uiApplication = commandDat.Application;
+            if (wall == null)
+            {
+                // With no wall passed, the first selected wall is used. First throws when the
+                // selection has no wall.
+                IList<Wall> source = commandDat.Application.ActiveUIDocument.Selection.GetElementIds().Select(new Func<ElementId, Element>((ElementId x) => document.GetElement(x))).OfType<Wall>().ToList();
+                wall = source.First();
+            }
+            IList<Element> list = new List<Element>();
+            FilteredElementCollector filteredElementCollector = new FilteredElementCollector(wall.Document);
+            List<BuiltInCategory> categoryList = new List<BuiltInCategory>
+            {
+                BuiltInCategory.OST_Doors,
+                BuiltInCategory.OST_Windows
+            };
+            ElementMulticategoryFilter elementMulticategoryFilter = new ElementMulticategoryFilter(categoryList);
+            filteredElementCollector.WherePasses((ElementFilter)elementMulticategoryFilter);
+            list = filteredElementCollector.ToElements();
+            // Only doors and windows hosted by this wall are kept.
+            IEnumerable<FamilyInstance> source2 = from x in filteredElementCollector.OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                                                  where x.Host != null && x.Host.Id.Equals(wall.Id)
+                                                  select x;
+            // Rectangular openings are included. Shadows and embedded walls are excluded.
+            IEnumerable<global::Autodesk.Revit.DB.Opening> source3 = from x in wall.FindInserts(addRectOpenings: true, includeShadows: false, includeEmbeddedWalls: false, includeSharedEmbeddedInserts: false).Select(new Func<ElementId, Element>((ElementId x) => wall.Document.GetElement(x)))
+                                                                     where x is global::Autodesk.Revit.DB.Opening
+                                                                     select x as global::Autodesk.Revit.DB.Opening;
+            List<HoleInstance> list2 = new List<HoleInstance>();
+            list2.AddRange(from x in source2
+                           select holeFactory.Create(x));
+            list2.AddRange(from x in source3
+                           select holeFactory.Create(x));
+            return BeamClass.BeamsToHoles(list2, beams, wall);
+        }
+
+        private static IEnumerable<HoleInstance> GetProfileEditholes(Wall wall, UIApplication uiApplication)
+        {
+            using (ManualResetEvent executeEvent = new ManualResetEvent(initialState: false))
+            {
+                WallOpeningProcessor wallOpeningProcessor = new WallOpeningProcessor(wall, executeEvent);
+                wallOpeningProcessor.Execute(uiApplication);
+            }
+            return WallOpeningProcessor.Extractedholes;
+        }
+
+        public static void SelectHole(ExternalCommandData commandDat, HoleType hole)
+        {
+            Transaction transaction = null;
+            try
+            {
+                UIDocument activeUIDocument = commandDat.Application.ActiveUIDocument;
+                using (transaction = new Transaction(activeUIDocument.Document))
+                {
+                    transaction.Start("Addbeams");
+                    List<ElementId> list = new List<ElementId>();
+                    list.Add(hole.HoleInstance.Id);
+                    activeUIDocument.Selection.SetElementIds(list);
+                    transaction.Commit();
+                }
+            }
+            catch (Exception)
+            {
+                if (transaction.HasStarted())
+                {
+                    transaction.RollBack();
+                }
+            }
+        }
+
+        public static void Addbeam(ExternalCommandData commandDat, string apppath, string rfapath, HoleType hole)
+        {
+            Wall wall = hole.HoleInstance.Host as Wall;
+            UIDocument doc = commandDat.Application.ActiveUIDocument;
+            using (Transaction transaction = new Transaction(doc.Document))
+            {
+                FailureHandlingOptions failureHandlingOptions = transaction.GetFailureHandlingOptions();
+                FailureHandler failureHandler = new FailureHandler();
+                failureHandlingOptions.SetFailuresPreprocessor(failureHandler);
+                failureHandlingOptions.SetClearAfterRollback(newValue: true);
+                transaction.SetFailureHandlingOptions(failureHandlingOptions);
+                transaction.Start("Addbeams");
+                // Beams previously placed for this hole are deleted first, only those still
+                // resolving to family instances. The hole's recorded beam ids are then cleared, so
+                // each call replaces rather than adds.
+                if (hole.CurrentBeams.Count > 0)
+                {
+                    IList<ElementId> list = hole.CurrentBeams.Where((ElementId x) => doc.Document.GetElement(x) is FamilyInstance).ToList();
+                    if (list != null && list.Count > 0)
+                    {
+                        doc.Document.Delete(list);
+                    }
+                    hole.CurrentBeams.Clear();
+                    BeamClass.ClearbeamIdsForOpening(hole.HoleInstance);
+                }
+                AddbeamParameters addbeamParameters = new AddbeamParameters();
+                // The beam angle is the angle from the Y axis to the wall orientation, measured
+                // about Z. The beam family is therefore assumed to face Y before rotation.
+                addbeamParameters.Angle = global::Autodesk.Revit.DB.XYZ.BasisY.AngleOnPlaneTo(wall.Orientation, global::Autodesk.Revit.DB.XYZ.BasisZ);
+                addbeamParameters.CoreCenter = wall.GetWallLine(Extensions.WallPosition.CoreCenter);
+                addbeamParameters.hole = hole;
+                addbeamParameters.Wall = wall;
+                addbeamParameters.WallCenter = wall.GetWallLine(Extensions.WallPosition.WallCenter);
+                addbeamParameters.WallStructure = wall.GetStructure(false);
+                // One instance is placed per selected beam. The index drives its side offset in
+                // SetPositionAndRotation.
+                for (int i = 0; i < hole.SelectedBeams.beams.Count; i++)
+                {
+                    addbeamParameters.Currentbeam = hole.SelectedBeams.beams[i];
+                    addbeamParameters.beamNumber = i;
+                    Insertbeam(transaction, commandDat, addbeamParameters, apppath, rfapath);
+                }
+                Parameter parameter = null;
+                Guid.TryParse("aba12b2d-6f76-4663-abf3-8abefa745f51", out var result);
+                parameter = wall.get_Parameter(result);
+                if (parameter != null)
+                {
+                    double num = Convert.ToDouble(parameter.AsString());
+                    num += (double)addbeamParameters.Currentbeam.Height * (double)addbeamParameters.Currentbeam.Length / 10000.0;
+                    parameter.Set(num.ToString());
+                }
+                transaction.Commit();
+            }
+        }
+
+        private static global::Autodesk.Revit.DB.XYZ GetDemolishedDim(Transaction tx, FamilyInstance fi)
+        {
+            global::Autodesk.Revit.DB.Document document = ((Element)fi).Document;
+            global::Autodesk.Revit.DB.Solid solid = null;
+            if (((Element)fi).HasPhases() && ((Element)fi).ArePhasesModifiable())
+            {
+                // This is a throwaway edit. The insert is marked demolished in the phase it was
+                // created, and the model is regenerated so the dependent wall geometry rebuilds
+                // without the opening. The first solid of the first dependent wall is cloned, and
+                // then everything is rolled back, so the model is left unchanged.
+                tx.Start("temp");
+                ((Element)fi).DemolishedPhaseId = ((Element)fi).CreatedPhaseId;
+                document.Regenerate();
+                IList<ElementId> list = ((Element)fi).GetDependentElements(null);
+                foreach (ElementId item in list)
+                {
+                    Element element = document.GetElement(item);
+                    if (element is Wall)
+                    {
+                        global::Autodesk.Revit.DB.GeometryElement geometryElement = element.get_Geometry(new global::Autodesk.Revit.DB.Options());
+                        // The solid is cloned so it can still be used after the RollBack below
+                        // discards the regenerated state it came from.
+                        solid = global::Autodesk.Revit.DB.SolidUtils.Clone(geometryElement.First() as global::Autodesk.Revit.DB.Solid);
+                        break;
+                    }
+                }
+                tx.RollBack();
+            }
+            // The solid is moved into the instance's own coordinate system, so the bounding box
+            // extents run along the insert's axes instead of the project axes.
+            global::Autodesk.Revit.DB.Solid geom = global::Autodesk.Revit.DB.SolidUtils.CreateTransformed(solid, fi.GetTotalTransform().Inverse);
+            BoundingBoxXYZ boundingBox = geom.GetBoundingBox();
+            return boundingBox.Max - boundingBox.Min;
+        }
+
+        private static void Insertbeam(Transaction tx, ExternalCommandData commandDat, AddbeamParameters parameters, string apppath, string rfapath)
+        {
+            // Commits the caller's transaction first, because GetDemolishedDim needs the same
+            // Transaction object free to start and roll back its own temporary change. The
+            // transaction is restarted further down, so each beam ends up committed on its own and
+            // the caller's final Commit closes only the last restart.
+            tx.Commit();
+            global::Autodesk.Revit.DB.XYZ xyz = parameters.hole.HoleInstance.Dimensions();
+            // A zero height from Dimensions() is replaced by the height measured through the
+            // temporary demolition. Width is replaced too only when it is also zero; depth (Y) is
+            // always kept.
+            if (xyz.Z == 0.0)
+            {
+                global::Autodesk.Revit.DB.XYZ demolishedDim = GetDemolishedDim(tx, parameters.hole.HoleInstance.Element as FamilyInstance);
+                if (xyz.X == 0.0)
+                {
+                    xyz = new global::Autodesk.Revit.DB.XYZ(demolishedDim.X, xyz.Y, demolishedDim.Z);
+                }
+                else
+                {
+                    xyz = new global::Autodesk.Revit.DB.XYZ(xyz.X, xyz.Y, demolishedDim.Z);
+                }
+            }
+            tx.Start();
+            FamilyInstance fi = Find(commandDat, parameters.Wall, parameters.Currentbeam, apppath, rfapath);
+            global::Autodesk.Revit.DB.XYZ locationPoint = parameters.hole.HoleInstance.LocationPoint;
+            global::Autodesk.Revit.DB.XYZ xyz2 = parameters.CoreCenter.ProjectPoint(locationPoint);
+            Parameter parameter = fi.get_Parameter((BuiltInParameter)(-1152364));
+            if (parameter != null)
+            {
+                parameter.Set(0);
+            }
+            parameter = fi.get_Parameter((BuiltInParameter)(-1152365));
+            if (parameter != null)
+            {
+                parameter.Set(0);
+            }
+            global::Autodesk.Revit.DB.XYZ dimensions = parameters.Currentbeam.GetDimensions();
+            // The base is the hole location projected onto the core centre line, then raised by
+            // the hole height, so beams sit on top of the opening.
+            global::Autodesk.Revit.DB.XYZ basePosition = new global::Autodesk.Revit.DB.XYZ(xyz2.X, xyz2.Y, xyz2.Z + xyz.Z);
+            bool flag = SetPositionAndRotation(fi, basePosition, parameters.Angle, parameters.beamNumber, parameters.hole);
+            if (!flag)
+            {
+                Params @params = new Params(fi, (BuiltInParameter)(-1150144));
+                if (!@params.HasValue)
+                {
+                    @params = new Params(fi, (BuiltInParameter)(-1001364));
+                }
+                @params.Set(basePosition.Z);
+            }
+            SetSLBT_BeamTypeParam(parameters.hole.HoleInstance, fi.Id, parameters.Currentbeam);
+        }
+
+        private static void SetSLBT_BeamTypeParam(HoleInstance holeInstance, ElementId elementId, BeamType currentbeam)
+        {
+            if (holeInstance is FamilyInstanceHole)
+            {
+                Params @params = new Params(holeInstance, "SLBT_BeamType");
+                StringBuilder stringBuilder = new StringBuilder(@params.AsString());
+                // For door and window holes, ';' separates each "beamName-elementId" pair appended
+                // to the instance's SLBT_BeamType.
+                if (stringBuilder.Length > 0)
+                {
+                    stringBuilder.Append(";");
+                }
+                stringBuilder.Append(currentbeam.Name);
+                stringBuilder.Append("-");
+                stringBuilder.Append(elementId.IntegerValue);
+                @params.Set(stringBuilder.ToString());
+                Params params2 = new Params(holeInstance.Host, "SLBT_BeamType");
+                StringBuilder stringBuilder2 = new StringBuilder(params2.AsString());
+                if (stringBuilder2.Length > 0)
+                {
+                    stringBuilder2.Append(";");
+                }
+                params2.Set(stringBuilder2.ToString());
+                stringBuilder2.Append(currentbeam.Name);
+                stringBuilder2.Append("-");
+                stringBuilder2.Append(elementId.IntegerValue);
+                params2.Set(stringBuilder2.ToString());
+            }
+            else if (holeInstance is RectangularOpeninghole || holeInstance is WallProfileEditHole)
+            {
+                Params params3 = new Params(holeInstance.Host, "SLBT_BeamType");
+                string text = (holeInstance.Id.ToString());
+                // The host stores one entry per opening, separated by '^'. Each entry is
+                // "holeId;name-id;name-id…". For example, "1203;U36-55^1310;L24-61". The entry is
+                // found by its hole id prefix. If two entries share that prefix, SingleOrDefault
+                // throws.
+                List<string> list = (params3.AsString() ?? "").Split('^').ToList();
+                string text2 = list.SingleOrDefault((string x) => x.StartsWith(text));
+                var    stringBuilder3 = new StringBuilder(text2);
+                var index = -1;
+                if (!string.IsNullOrEmpty(text2))
+                {
+                    index = list.IndexOf(text2);
+                }
+                else
+                {
+                    // A new entry starts with the hole id. An existing entry keeps its text and
+                    // just gets another ";name-id" appended.
+                    stringBuilder3.Append(text);
+                }
+                stringBuilder3.Append(";");
+                stringBuilder3.Append(currentbeam.Name);
+                stringBuilder3.Append("-");
+                stringBuilder3.Append(elementId.IntegerValue);
+                if (index == -1)
+                {
+                    list.Add(stringBuilder3.ToString());
+                }
+                else
+                {
+                    list[index] = stringBuilder3.ToString();
+                }
+                params3.Set(string.Join("^", list));
+            }
+        }
+
+        private static global::Autodesk.Revit.DB.XYZ ProjectPoint(this global::Autodesk.Revit.DB.Line to, global::Autodesk.Revit.DB.XYZ from, bool changeZ = false)
+        {
+            IntersectionResult intersectionResult = null;
+            // Without changeZ, the point is first dropped to the line's own height so only the
+            // plan position is projected. Its original Z is then put back on the result.
+            intersectionResult = !changeZ ? to.Project(new global::Autodesk.Revit.DB.XYZ(from.X, from.Y, to.Origin.Z)) : to.Project(from);
+            double pe_Normalized = to.ComputeNormalizedParameter(intersectionResult.Parameter);
+            // The parameter is normalised and evaluated with end points included. A point beyond
+            // the ends therefore lands on the nearest end.
+            global::Autodesk.Revit.DB.XYZ xYZ = to.Evaluate(pe_Normalized, endPointsIncluded: true);
+            if (!changeZ)
+            {
+                return new global::Autodesk.Revit.DB.XYZ(xYZ.X, xYZ.Y, from.Z);
+            }
+            return xYZ;
+        }
+
+        private static FamilyInstance Find(ExternalCommandData commandDat, Wall wall, BeamType type, string apppath, string rfapath, FamilySymbol foundBefore = null, bool duplicate = true)
+        {
+            FamilySymbol familySymbol;
+            global::Autodesk.Revit.DB.XYZ origin = global::Autodesk.Revit.DB.XYZ.Zero;
+            string text = type.Name;
+            // U36 and U42 switch to their "w" variant when the host wall's function is Interior.
+            // For example, "U36" becomes "U36w".
+            if (text == "U36" || text == "U42")
+            {
+                if (wall.WallType.Function == WallFunction.Interior)
+                {
+                    text += "w";
+                }
+            }
+            if (foundBefore == null)
+            {
+                familySymbol = FindSymbol(rfapath, commandDat.Application.ActiveUIDocument.Document, text, BuiltInCategory.OST_StructuralFraming, typeof(FamilySymbol));
+                // If the symbol found or loaded has a different name from the one asked for, it is
+                // duplicated under the requested name, so later lookups by name hit it directly.
+                if (duplicate && !(familySymbol == null) && !((Element)familySymbol).Name.Equals(text))
+                {
+                    familySymbol = familySymbol.Duplicate(text) as FamilySymbol;
+                }
+            }
+            else
+            {
+                familySymbol = foundBefore;
+            }
+            FamilyInstance familyInstance;
+            if (familySymbol.Family.FamilyPlacementType == FamilyPlacementType.CurveBased)
+            {
+                global::Autodesk.Revit.DB.XYZ dimensions = type.GetDimensions();
+                // A curve-based beam is first placed along X, centred on the origin, with length
+                // equal to the beam's X dimension. SetPositionAndRotation later moves and turns
+                // it.
+                Curve curve = global::Autodesk.Revit.DB.Line.CreateBound(new global::Autodesk.Revit.DB.XYZ((0.0 - dimensions.X) / 2.0, 0.0, 0.0), new global::Autodesk.Revit.DB.XYZ(dimensions.X / 2.0, 0.0, 0.0));
+                familyInstance = commandDat.Application.ActiveUIDocument.Document.Create.NewFamilyInstance(curve, familySymbol, null, StructuralType.NonStructural);
+            }
+            else if (familySymbol.Family.FamilyPlacementType == FamilyPlacementType.CurveDrivenStructural)
+            {
+                global::Autodesk.Revit.DB.XYZ dimensions = type.GetDimensions();
+                Curve curve = global::Autodesk.Revit.DB.Line.CreateBound(new global::Autodesk.Revit.DB.XYZ((0.0 - dimensions.X) / 2.0, 0.0, 0.0), new global::Autodesk.Revit.DB.XYZ(dimensions.X / 2.0, 0.0, 0.0));
+                Level level = commandDat.Application.ActiveUIDocument.Document.GetElement(wall.LevelId) as Level;
+                if (!familySymbol.IsActive)
+                {
+                    // A symbol must be active before instances can be placed from it.
+                    familySymbol.Activate();
+                }
+                familyInstance = commandDat.Application.ActiveUIDocument.Document.Create.NewFamilyInstance(curve, familySymbol, level, StructuralType.Beam);
+            }
+            else
+            {
+                if (!familySymbol.IsActive)
+                {
+                    familySymbol.Activate();
+                }
+                familyInstance = commandDat.Application.ActiveUIDocument.Document.Create.NewFamilyInstance(origin, familySymbol, wall, StructuralType.NonStructural);
+            }
+            // Presence of this one shared parameter is taken to mean all beam parameters are
+            // already bound. Only when it is absent are the bindings created.
+            Guid.TryParse("0e396cee-1887-4ffe-b5bc-988eadf210ce", out var result);
+            if (((Element)familyInstance).get_Parameter(result) == null)
+            {
+                AddBeamParameters(apppath, commandDat.Application, familyInstance, type.Parameters);
+            }
+            Parameter parameter = null;
+            Guid.TryParse("8fb98576-1749-4e89-8e7f-893d45fa155f", out result);
+            parameter = ((Element)familyInstance).get_Parameter(result);
+            if (parameter != null)
+            {
+                parameter.Set(type.Name);
+            }
+            Guid.TryParse("230194dd-5840-4e71-b719-66b3ccec237c", out result);
+            parameter = ((Element)familyInstance).get_Parameter(result);
+            // Type values are written only while this parameter is still zero, so a symbol that
+            // already has values is not overwritten on every placement. Read-only parameters are
+            // skipped.
+            if (parameter != null && parameter.AsDouble() == 0.0)
+            {
+                foreach (Param param in type.Parameters)
+                {
+                    Parameter parameter2 = ((Element)familyInstance.Symbol).get_Parameter(param.ParameterId);
+                    if (parameter2 != null && !((APIObject)parameter2).IsReadOnly)
+                    {
+                        double num;
+                        switch (parameter2.StorageType)
+                        {
+                            case StorageType.String:
+                                parameter2.Set(param.Value);
+                                break;
+                            case StorageType.Double:
+                                {
+                                    double num3 = 0.0;
+                                    if (new string[7] { "4b014338-15da-4e69-8a30-d7a9552a660f", "f8928802-cad8-4253-a305-04aaf9132a07", "230194dd-5840-4e71-b719-66b3ccec237c", "0e396cee-1887-4ffe-b5bc-988eadf210ce", "615a1211-d298-465a-bd32-4355979687ab", "31f4b3bd-9efb-4399-9920-92e48c335903", "0875e8ea-a79b-484e-a23f-288c8c7d62f2" }.Contains(param.ParameterId.ToString()))
+                                    {
+                                        num3 = Convert.ToDouble(param.Value) / ImperialDutRatio(DisplayUnitType.DUT_MILLIMETERS);
+                                    }
+                                    else if (new string[1] { "6a995efd-270f-42d4-b5ad-fb91b9c3a6dc" }.Contains(param.ParameterId.ToString()))
+                                    {
+                                        num3 = Convert.ToDouble(param.Value) / ImperialDutRatio((DisplayUnitType)189);
+                                    }
+                                    else
+                                    {
+                                        double num2 = ImperialDutRatio(parameter2.DisplayUnitType);
+                                        num3 = Convert.ToDouble(param.Value) / num2;
+                                    }
+                                    parameter2.Set(num3);
+                                    break;
+                                }
+                            case StorageType.Integer:
+                                num = Convert.ToInt32(param.Value);
+                                parameter2.Set(num);
+                                break;
+                            default:
+                                parameter2.Set(param.Value);
+                                break;
+                        }
+                    }
+                }
+            }
+            return familyInstance;
+        }
+
+        public static void AddBeamParameters(string apppath, UIApplication uiApplication, FamilyInstance fi, List<Param> paramlist)
+        {
+            global::Autodesk.Revit.DB.Document document = uiApplication.ActiveUIDocument.Document;
+            DefinitionFile definitionFile = document.Application.OpenSharedParameterFile();
+            string fileName = Path.Combine(apppath, "SOLBETsharedparametersfile.txt");
+            if (definitionFile == null || uiApplication.Application.SharedParametersFilename != fileName)
+            {
+                uiApplication.Application.SharedParametersFilename = fileName;
+                definitionFile = uiApplication.Application.OpenSharedParameterFile();
+            }
+            CategorySet categorySet = uiApplication.Application.Create.NewCategorySet();
+            CategorySet categorySet2 = uiApplication.Application.Create.NewCategorySet();
+            CategorySet categorySet3 = uiApplication.Application.Create.NewCategorySet();
+            CategorySet categorySet4 = uiApplication.Application.Create.NewCategorySet();
+            Autodesk.Revit.DB.Category item = document.Settings.Categories[BuiltInCategory.OST_StructuralFraming];
+            Autodesk.Revit.DB.Category category = global::Autodesk.Revit.DB.Category.GetCategory(document, BuiltInCategory.OST_Walls);
+            Autodesk.Revit.DB.Category item2 = document.Settings.Categories[BuiltInCategory.OST_Doors];
+            Autodesk.Revit.DB.Category item3 = document.Settings.Categories[BuiltInCategory.OST_Windows];
+            categorySet3.Insert(item);
+            categorySet2.Insert(item);
+            categorySet2.Insert(category);
+            categorySet.Insert(item);
+            categorySet.Insert(category);
+            categorySet.Insert(item2);
+            categorySet.Insert(item3);
+            categorySet4.Insert(category);
+            _ = uiApplication.Application.Create.NewCategorySet();
+            foreach (DefinitionGroup group in definitionFile.Groups)
+            {
+                foreach (Autodesk.Revit.DB.ExternalDefinition definition in group.Definitions)
+                {
+                    // SLBT_BeamType is bound per instance to framing, walls, doors and windows, so
+                    // both the hole and its host can record beams. There is no continue, so it can
+                    // also be bound through paramlist below.
+                    if (definition.Name == "SLBT_BeamType")
+                    {
+                        BuiltInParameterGroup builtInParameterGroup = BuiltInParameterGroup.INVALID;
+                        RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, categorySet, builtInParameterGroup, inst: true);
+                    }
+                    if (definition.Name == "SLBT_Beams_m2")
+                    {
+                        BuiltInParameterGroup builtInParameterGroup2 = BuiltInParameterGroup.INVALID;
+                        RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, categorySet4, builtInParameterGroup2, inst: true);
+                        continue;
+                    }
+                    foreach (Param param in paramlist)
+                    {
+                        if (!(param.ParameterId == definition.GUID) || param.RevitGroupId == 0)
+                        {
+                            continue;
+                        }
+                        int num = param.RevitGroupId;
+                        if (param.RevitGroupId > 900)
+                        {
+                            num -= 900;
+                        }
+                        BuiltInParameterGroup parameterGroup = BuiltInParameterGroup.INVALID;
+                        switch (num)
+                        {
+                            case 1:
+                                parameterGroup = (BuiltInParameterGroup)(-5000175);
+                                break;
+                            case 2:
+                                parameterGroup = (BuiltInParameterGroup)(-5000100);
+                                break;
+                            case 3:
+                                parameterGroup = (BuiltInParameterGroup)(-5000174);
+                                break;
+                            case 4:
+                                parameterGroup = (BuiltInParameterGroup)(-5000104);
+                                break;
+                            case 5:
+                                parameterGroup = BuiltInParameterGroup.INVALID;
+                                break;
+                            case 6:
+                                parameterGroup = (BuiltInParameterGroup)(-5000110);
+                                break;
+                            case 7:
+                                parameterGroup = (BuiltInParameterGroup)(-5000105);
+                                break;
+                            case 8:
+                                parameterGroup = (BuiltInParameterGroup)(-5000113);
+                                break;
+                            case 9:
+                                parameterGroup = (BuiltInParameterGroup)(-5000111);
+                                break;
+                            case 10:
+                                parameterGroup = (BuiltInParameterGroup)(-5000103);
+                                break;
+                            case 11:
+                                parameterGroup = (BuiltInParameterGroup)(-5000131);
+                                break;
+                            case 12:
+                                parameterGroup = (BuiltInParameterGroup)(-5000101);
+                                break;
+                            case 13:
+                                parameterGroup = (BuiltInParameterGroup)(-5000186);
+                                break;
+                            case 14:
+                                parameterGroup = (BuiltInParameterGroup)(-5000123);
+                                break;
+                            case 15:
+                                parameterGroup = (BuiltInParameterGroup)(-5000127);
+                                break;
+                            case 16:
+                                parameterGroup = (BuiltInParameterGroup)(-5000165);
+                                break;
+                            case 17:
+                                parameterGroup = (BuiltInParameterGroup)(-5000173);
+                                break;
+                            case 18:
+                                parameterGroup = (BuiltInParameterGroup)(-5000119);
+                                break;
+                            default:
+                                parameterGroup = BuiltInParameterGroup.INVALID;
+                                break;
+                        }
+                        // Here a RevitGroupId above 900 binds to framing and walls. Anything else
+                        // binds to framing only.
+                        if (param.RevitGroupId > 900)
+                        {
+                            RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, categorySet2, parameterGroup, inst: false);
+                        }
+                        else
+                        {
+                            RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, categorySet3, parameterGroup, inst: false);
+                        }
+                    }
+                }
+            }
+        }
+
+        private static bool SetPositionAndRotation(FamilyInstance fi, global::Autodesk.Revit.DB.XYZ basePosition, double rotationAngle, int currentbeamIdx, HoleType hole = null, global::Autodesk.Revit.DB.XYZ additionalTranslation = null, BeamType beam = null)
+        {
+            BeamTypeSet selectedBeams = hole.SelectedBeams;
+            if (additionalTranslation == null)
+            {
+                additionalTranslation = global::Autodesk.Revit.DB.XYZ.Zero;
+            }
+            double num = 0.0;
+            int num2 = 1;
+            BeamType beamType = null;
+            if (selectedBeams != null)
+            {
+                beamType = selectedBeams.beams[currentbeamIdx];
+                num2 = selectedBeams.beams.ToList().Count;
+            }
+            else
+            {
+                beamType = beam;
+            }
+            if (num2 > 1)
+            {
+                // Several beams sit side by side across the opening. Placement starts at minus
+                // half the set's total width, adds the widths of the beams before this one, then
+                // adds half of this beam's width to reach its centre line. For example, widths 12
+                // and 24 give a total of 36, so the beams are centred at -18+6 = -12 and -18+12+12
+                // = +6, in the units Conv.cm returns.
+                num = (0.0 - selectedBeams.Dimensions.X) / 2.0;
+                for (int i = 0; i < currentbeamIdx; i++)
+                {
+                    num += Conv.cm(selectedBeams.beams[i].Width);
+                }
+                num += Conv.cm(beamType.Width) / 2.0;
+            }
+            else
+            {
+                num = 0.0;
+            }
+            global::Autodesk.Revit.DB.XYZ dimensions = beamType.GetDimensions();
+            if (((Element)fi).Location is LocationPoint)
+            {
+                // The side offset is applied along Y before rotation. The later rotation by the
+                // wall angle turns it so it runs across the wall thickness.
+                global::Autodesk.Revit.DB.XYZ xyz = new global::Autodesk.Revit.DB.XYZ(0.0, num, 0.0) + basePosition;
+                (((Element)fi).Location as LocationPoint).Point = xyz + additionalTranslation;
+            }
+            else
+            {
+                double num3 = dimensions.Y;
+                if (hole.SelectedBeams.Name[0] == 'U')
+                {
+                    // Sets whose name starts with 'U' take their length from the hole's U_lenght,
+                    // converted from centimetres. For example, 150 / 30.48 = 4.92. Other sets use
+                    // the beam's own Y dimension.
+                    num3 = hole.U_lenght / ImperialDutRatio(DisplayUnitType.DUT_CENTIMETERS);
+                }
+                // The curve is centred on the base position, with half the length to each side,
+                // and raised by the beam's Z dimension.
+                global::Autodesk.Revit.DB.XYZ xyz2 = new global::Autodesk.Revit.DB.XYZ((0.0 - num3) / 2.0, num, dimensions.Z) + basePosition;
+                global::Autodesk.Revit.DB.XYZ xyz3 = new global::Autodesk.Revit.DB.XYZ(num3 / 2.0, num, dimensions.Z) + basePosition;
+                (((Element)fi).Location as LocationCurve).Curve = global::Autodesk.Revit.DB.Line.CreateBound(xyz2 + additionalTranslation, xyz3 + additionalTranslation);
+            }
+            // Rotation is about a vertical axis through the base position, so the whole group
+            // turns around the opening point rather than around the project origin.
+            global::Autodesk.Revit.DB.Line vertLine = global::Autodesk.Revit.DB.Line.CreateBound(basePosition, new global::Autodesk.Revit.DB.XYZ(basePosition.X, basePosition.Y, basePosition.Z + 1.0));
+            ((Element)fi).Location.Rotate(vertLine, rotationAngle);
+            if (((Element)fi).Location is LocationCurve)
+            {
+                global::Autodesk.Revit.DB.Line line = (((Element)fi).Location as LocationCurve).Curve as global::Autodesk.Revit.DB.Line;
+                if (line != null)
+                {
+                    global::Autodesk.Revit.DB.XYZ endPoint = line.GetEndPoint(1);
+                    global::Autodesk.Revit.DB.XYZ endPoint2 = line.GetEndPoint(0);
+                    // After rotation, both curve ends are pinned again to the same height (beam Z,
+                    // plus base Z, plus extra Z), so the beam stays level.
+                    double z = dimensions.Z + basePosition.Z + additionalTranslation.Z;
+                    endPoint = new global::Autodesk.Revit.DB.XYZ(endPoint.X, endPoint.Y, z);
+                    endPoint2 = new global::Autodesk.Revit.DB.XYZ(endPoint2.X, endPoint2.Y, z);
+                    (((Element)fi).Location as LocationCurve).Curve = global::Autodesk.Revit.DB.Line.CreateBound(endPoint, endPoint2);
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Openings give their boundary rectangle points, point-based elements give one point, and
+        /// line-based elements give both end points. Any failure returns whatever was collected so
+        /// far.
+        /// </summary>
+        private static IEnumerable<global::Autodesk.Revit.DB.XYZ> GetElementPos(this Element element)
+        {
+            List<global::Autodesk.Revit.DB.XYZ> list = new List<global::Autodesk.Revit.DB.XYZ>();
+            try
+            {
+                if (element is Autodesk.Revit.DB.Opening)
+                {
+                    Autodesk.Revit.DB.Opening opening = element as Autodesk.Revit.DB.Opening;
+                    list.AddRange(opening.BoundaryRect);
+                    return list;
+                }
+                Location location = element.Location;
+                if (location.GetType().Equals(typeof(LocationPoint)))
+                {
+                    list.Add((location as LocationPoint).Point);
+                    return list;
+                }
+                global::Autodesk.Revit.DB.Line line = (global::Autodesk.Revit.DB.Line)((location as LocationCurve).Curve);
+                list.Add(line.GetEndPoint(0));
+                list.Add(line.GetEndPoint(1));
+                return list;
+            }
+            catch
+            {
+                return list;
+            }
+        }
+
+        private static FamilySymbol FindSymbol(string rfapath, Autodesk.Revit.DB.Document _document = null, string name = null, BuiltInCategory? bic = null, Type type = null, bool first = true, params ElementFilter[] additionalFilters)
+        {
+            FilteredElementCollector filteredElementCollector = new FilteredElementCollector(_document);
+            if (bic.HasValue)
+            {
+                filteredElementCollector.OfCategory(bic.Value);
+            }
+            if (type != null)
+            {
+                filteredElementCollector.OfClass(type);
+            }
+            else
+            {
+                filteredElementCollector.OfClass(typeof(FamilySymbol));
+            }
+            if (!string.IsNullOrWhiteSpace(name))
+            {
+                ParameterValueProvider provider = new ParameterValueProvider(new ElementId(BuiltInParameter.ALL_MODEL_TYPE_NAME));
+                // Case-sensitive exact match on the type name.
+                FilterValueRule filter = new FilterStringRule(provider, new FilterStringEquals(), name, true);
+                ElementParameterFilter elementParameterFilter = new ElementParameterFilter(filter);
+                filteredElementCollector.WherePasses((ElementFilter)elementParameterFilter);
+            }
+            if (additionalFilters != null)
+            {
+                foreach (ElementFilter elementFilter in additionalFilters)
+                {
+                    filteredElementCollector.WherePasses(elementFilter);
+                }
+            }
+            IList<Element> list = filteredElementCollector.ToElements();
+            FamilySymbol familySymbol = list.FirstOrDefault() as FamilySymbol;
+            if (familySymbol != null)
+            {
+                return familySymbol;
+            }
+            // The family is loaded and the search retried once. Because first: false is passed,
+            // the retry cannot trigger another load.
+            if (first && !string.IsNullOrWhiteSpace(name))
+            {
+                string newName = string.Empty;
+                if (TryLoadFamily(_document, rfapath, name, out newName))
+                {
+                    FamilySymbol familySymbol2 = FindSymbol(rfapath, _document, newName, bic, type, first: false, additionalFilters);
+                    if (((Element)familySymbol2).Name.Equals(newName))
+                    {
+                        return familySymbol2;
+                    }
+                    return (FamilySymbol)familySymbol2.Duplicate(newName);
+                }
+            }
+            return null;
+        }
+
+        private static bool TryLoadFamily(Autodesk.Revit.DB.Document _document, string rfapath, string name, out string newName)
+        {
+            // The family file must be named after the requested type name, with ".rfa" added,
+            // inside rfapath.
+            string familyPath = name + ".rfa";
+            newName = name;
+            if (LoadFamily(_document, Path.Combine(rfapath, familyPath)) == Result.Succeeded)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        private static Result LoadFamily(Autodesk.Revit.DB.Document _document, string familyPath)
+        {
+            // A missing file is the only failure reported. If Document.LoadFamily returns false,
+            // for example because the family is already loaded, this still reports Succeeded.
+            if (!File.Exists(familyPath))
+            {
+                return Result.Failed;
+            }
+            global::Autodesk.Revit.DB.Family family = null;
+            bool flag = _document.LoadFamily(familyPath, out family);
+            if (flag)
+            {
+                IEnumerable<FamilySymbol> enumerable = from x in family.GetFamilySymbolIds().Select(new Func<ElementId, Element>((ElementId x) => _document.GetElement(x))).Cast<FamilySymbol>()
+                                                       select x;
+                // Makes sure the family has a type with the family's own name, duplicating the
+                // first type if none exists, so a lookup by family name finds a symbol.
+                if (!enumerable.Any((FamilySymbol x) => ((Element)x).Name == ((Element)family).Name))
+                {
+                    FamilySymbol obj = enumerable.First().Duplicate(((Element)family).Name) as FamilySymbol;
+                }
+            }
+            _document.Regenerate();
+            return Result.Succeeded;
+        }
+
+        /// <summary>
+        /// Return codes: 0 means the existing file could not be deleted, 2 means no walls or beams
+        /// were found, 3 means the Excel export failed, 4 means the PDF export failed, and 1 means
+        /// success. RaportType.CSV writes nothing and still returns 1.
+        /// </summary>
+        public static int LandarexRaport(ExternalCommandData commandData, RaportType raportType, string path, string apppath)
+        {
+            if (File.Exists(path))
+            {
+                try
+                {
+                    File.Delete(path);
+                }
+                catch
+                {
+                    System.Windows.MessageBox.Show("Brak dostępu do wskazanego pliku.");
+                    return 0;
+                }
+            }
+            ArrayList arrayList = RaportClass.RaportWalls(commandData);
+            List<RaportClass.BeamRaportItem> list = RaportClass.RaportBeams(commandData);
+            List<RaportClass.InsulationRaportItem> list2 = RaportClass.RaportInsulation(commandData);
+            // Insulation results are not checked. A report is still written when only insulation
+            // was found, as long as walls or beams are not both null.
+            if (arrayList == null && list == null)
+            {
+                System.Windows.MessageBox.Show("Nie znaleziono produktow LANDAREX do zestawień.");
+                return 2;
+            }
+            try
+            {
+                if (raportType == RaportType.XLS)
+                {
+                    // The Excel report is filled from slbt_qt_template.xlsx in the add-in folder.
+                    RaportClass.ExcellRaport(arrayList, list, list2, Path.Combine(apppath, "slbt_qt_template.xlsx"), path);
+                }
+            }
+            catch (Exception)
+            {
+                return 3;
+            }
+            try
+            {
+                if (raportType == RaportType.PDF)
+                {
+                    RaportClass.PDFRaport(arrayList, list, list2, apppath, path);
+                }
+            }
+            catch (Exception)
+            {
+                return 4;
+            }
+            return 1;
+        }
+
+        /// <summary>
+        /// Returns how many display units make one internal unit. Callers divide a display value by
+        /// this ratio to get the internal value. For example, 100 mm / 304.8 = 0.328 internal
+        /// units, and 150 cm / 30.48 = 4.92. Any unit not listed returns 1, so its values pass
+        /// through unconverted.
+        /// </summary>
+        public static double ImperialDutRatio(DisplayUnitType dut)
+        {
+            switch (dut)
+            {
+                case DisplayUnitType.DUT_ACRES:
+                    return 2.29568411386593E-05;
+                case DisplayUnitType.DUT_AMPERES:
+                    return 1.0;
+                case DisplayUnitType.DUT_ATMOSPHERES:
+                    return 3.23793722675857E-05;
+                case DisplayUnitType.DUT_BARS:
+                    return 3.28083989501312E-05;
+                case DisplayUnitType.DUT_BRITISH_THERMAL_UNITS:
+                    return 8.80550918411529E-05;
+                case DisplayUnitType.DUT_BRITISH_THERMAL_UNITS_PER_HOUR:
+                    return 0.316998330628151;
+                case DisplayUnitType.DUT_BRITISH_THERMAL_UNITS_PER_SECOND:
+                    return 8.80550918411529E-05;
+                case DisplayUnitType.DUT_CALORIES:
+                    return 0.0221895098882201;
+                case DisplayUnitType.DUT_CALORIES_PER_SECOND:
+                    return 0.0221895098882201;
+                case DisplayUnitType.DUT_CANDELAS:
+                    return 1.0;
+                case DisplayUnitType.DUT_CANDELAS_PER_SQUARE_METER:
+                    return 10.7639104167097;
+                case DisplayUnitType.DUT_CANDLEPOWER:
+                    return 1.0;
+                case DisplayUnitType.DUT_CELSIUS:
+                    return 1.0;
+                case DisplayUnitType.DUT_CENTIMETERS:
+                    return 30.48;
+                case DisplayUnitType.DUT_CENTIMETERS_PER_MINUTE:
+                    return 1828.8;
+                case (DisplayUnitType)131:
+                    return 3280.83989501312;
+                case DisplayUnitType.DUT_CUBIC_CENTIMETERS:
+                    return 28316.846592;
+                case DisplayUnitType.DUT_CUBIC_FEET:
+                    return 1.0;
+                case (DisplayUnitType)124:
+                    return 14593.9029372064;
+                case DisplayUnitType.DUT_CUBIC_FEET_PER_MINUTE:
+                    return 60.0;
+                case DisplayUnitType.DUT_CUBIC_INCHES:
+                    return 1728.0;
+                case DisplayUnitType.DUT_CUBIC_METERS:
+                    return 0.028316846592;
+                case DisplayUnitType.DUT_CUBIC_METERS_PER_HOUR:
+                    return 101.9406477312;
+                case (DisplayUnitType)123:
+                    return 92.90304;
+                case DisplayUnitType.DUT_CUBIC_METERS_PER_SECOND:
+                    return 0.028316846592;
+                case DisplayUnitType.DUT_CUBIC_MILLIMETERS:
+                    return 28316846.592;
+                case DisplayUnitType.DUT_CUBIC_YARDS:
+                    return 0.037037037037037;
+                case DisplayUnitType.DUT_CYCLES_PER_SECOND:
+                    return 1.0;
+                case (DisplayUnitType)88:
+                    return 0.03048;
+                case (DisplayUnitType)96:
+                    return 0.1;
+                case (DisplayUnitType)104:
+                    return 0.328083989501312;
+                case (DisplayUnitType)112:
+                    return 0.009290304;
+                case (DisplayUnitType)140:
+                    return 0.03048;
+                case DisplayUnitType.DUT_DECIMAL_DEGREES:
+                    return 57.2957795130823;
+                case DisplayUnitType.DUT_DECIMAL_FEET:
+                    return 1.0;
+                case DisplayUnitType.DUT_DECIMAL_INCHES:
+                    return 12.0;
+                case DisplayUnitType.DUT_DEGREES_AND_MINUTES:
+                    return 57.2957795130823;
+                case DisplayUnitType.DUT_FAHRENHEIT:
+                    return 1.8;
+                case DisplayUnitType.DUT_FEET_FRACTIONAL_INCHES:
+                    return 1.0;
+                case (DisplayUnitType)128:
+                    return 0.00109764531546318;
+                case (DisplayUnitType)127:
+                    return 0.109761336731934;
+                case (DisplayUnitType)120:
+                    return 14593.9029372064;
+                case DisplayUnitType.DUT_FEET_PER_MINUTE:
+                    return 60.0;
+                case (DisplayUnitType)132:
+                    return 1.0;
+                case DisplayUnitType.DUT_FIXED:
+                    return 1.0;
+                case DisplayUnitType.DUT_FOOTCANDLES:
+                    return 1.0000000387136;
+                case DisplayUnitType.DUT_FOOTLAMBERTS:
+                    return 3.1415927449471;
+                case DisplayUnitType.DUT_FRACTIONAL_INCHES:
+                    return 12.0;
+                case DisplayUnitType.DUT_GALLONS_US:
+                    return 7.48051905367236;
+                case DisplayUnitType.DUT_GALLONS_US_PER_HOUR:
+                    return 26929.8685932205;
+                case DisplayUnitType.DUT_GALLONS_US_PER_MINUTE:
+                    return 448.831143220342;
+                case DisplayUnitType.DUT_GENERAL:
+                    return 1.0;
+                case DisplayUnitType.DUT_HECTARES:
+                    return 9.290304E-06;
+                case DisplayUnitType.DUT_HERTZ:
+                    return 1.0;
+                case DisplayUnitType.DUT_HORSEPOWER:
+                    return 0.00012458502883053;
+                case DisplayUnitType.DUT_INCHES_OF_MERCURY:
+                    return 0.000968831370233344;
+                case DisplayUnitType.DUT_INCHES_OF_WATER:
+                    return 0.0131845358262865;
+                case DisplayUnitType.DUT_INCHES_OF_WATER_PER_100FT:
+                    return 1.31845358262865;
+                case (DisplayUnitType)138:
+                    return 1.0;
+                case (DisplayUnitType)137:
+                    return 0.555555555555556;
+                case (DisplayUnitType)125:
+                    return 3280.83989501312;
+                case (DisplayUnitType)126:
+                    return 14593.9029372064;
+                case DisplayUnitType.DUT_JOULES:
+                    return 0.09290304;
+                case DisplayUnitType.DUT_KELVIN:
+                    return 1.0;
+                case DisplayUnitType.DUT_KILOAMPERES:
+                    return 0.001;
+                case DisplayUnitType.DUT_KILOCALORIES:
+                    return 2.21895098882201E-05;
+                case DisplayUnitType.DUT_KILOCALORIES_PER_SECOND:
+                    return 2.21895098882201E-05;
+                case (DisplayUnitType)92:
+                    return 0.0310810655372411;
+                case (DisplayUnitType)100:
+                    return 0.101971999794098;
+                case (DisplayUnitType)108:
+                    return 0.334553805098747;
+                case DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER:
+                    return 35.3146667214886;
+                case (DisplayUnitType)116:
+                    return 0.00947350877575109;
+                case (DisplayUnitType)144:
+                    return 0.0310810655372411;
+                case (DisplayUnitType)89:
+                    return 0.0003048;
+                case (DisplayUnitType)134:
+                    return 0.0107639104167097;
+                case (DisplayUnitType)97:
+                    return 0.001;
+                case (DisplayUnitType)105:
+                    return 0.00328083989501312;
+                case (DisplayUnitType)113:
+                    return 9.290304E-05;
+                case (DisplayUnitType)151:
+                    return 9.290304E-05;
+                case (DisplayUnitType)153:
+                    return 0.0003048;
+                case (DisplayUnitType)141:
+                    return 0.0003048;
+                case DisplayUnitType.DUT_KILOPASCALS:
+                    return 0.00328083989501312;
+                case DisplayUnitType.DUT_KILOVOLTS:
+                    return 9.290304E-05;
+                case DisplayUnitType.DUT_KILOVOLT_AMPERES:
+                    return 9.290304E-05;
+                case DisplayUnitType.DUT_KILOWATTS:
+                    return 9.290304E-05;
+                case DisplayUnitType.DUT_KILOWATT_HOURS:
+                    return 2.58064E-08;
+                case (DisplayUnitType)91:
+                    return 0.224808943099711;
+                case (DisplayUnitType)149:
+                    return 6.85217658567918E-05;
+                case (DisplayUnitType)136:
+                    return 3.96537996856434E-08;
+                case (DisplayUnitType)99:
+                    return 6.85217658567918E-05;
+                case (DisplayUnitType)148:
+                    return 5.71014715473265E-06;
+                case (DisplayUnitType)107:
+                    return 6.85217658567918E-05;
+                case (DisplayUnitType)133:
+                    return 4.75845596227721E-07;
+                case (DisplayUnitType)115:
+                    return 6.85217658567918E-05;
+                case (DisplayUnitType)150:
+                    return 2.08854342331501E-05;
+                case (DisplayUnitType)152:
+                    return 2.08854342331501E-05;
+                case (DisplayUnitType)143:
+                    return 6.85217658567918E-05;
+                case DisplayUnitType.DUT_LITERS:
+                    return 28.316846592;
+                case DisplayUnitType.DUT_LITERS_PER_SECOND:
+                    return 28.316846592;
+                case DisplayUnitType.DUT_LUMENS:
+                    return 1.0;
+                case DisplayUnitType.DUT_LUX:
+                    return 10.7639104167097;
+                case (DisplayUnitType)90:
+                    return 3.048E-07;
+                case (DisplayUnitType)98:
+                    return 1E-06;
+                case (DisplayUnitType)106:
+                    return 3.28083989501312E-06;
+                case (DisplayUnitType)114:
+                    return 9.290304E-08;
+                case (DisplayUnitType)142:
+                    return 3.048E-07;
+                case DisplayUnitType.DUT_MEGAPASCALS:
+                    return 3.28083989501312E-06;
+                case DisplayUnitType.DUT_METERS:
+                    return 0.3048;
+                case DisplayUnitType.DUT_METERS_CENTIMETERS:
+                    return 0.3048;
+                case (DisplayUnitType)119:
+                    return 1000.0;
+                case DisplayUnitType.DUT_METERS_PER_SECOND:
+                    return 0.3048;
+                case DisplayUnitType.DUT_MILLIAMPERES:
+                    return 1000.0;
+                case DisplayUnitType.DUT_MILLIMETERS:
+                    return 304.8;
+                case DisplayUnitType.DUT_MILLIMETERS_OF_MERCURY:
+                    return 0.0246083170946002;
+                case DisplayUnitType.DUT_MILLIVOLTS:
+                    return 92.90304;
+                case (DisplayUnitType)87:
+                    return 0.3048;
+                case (DisplayUnitType)95:
+                    return 1.0;
+                case (DisplayUnitType)103:
+                    return 3.28083989501312;
+                case (DisplayUnitType)111:
+                    return 0.09290304;
+                case (DisplayUnitType)139:
+                    return 0.3048;
+                case DisplayUnitType.DUT_PASCALS:
+                    return 3.28083989501312;
+                case DisplayUnitType.DUT_PASCALS_PER_METER:
+                    return 10.7639104167097;
+                case (DisplayUnitType)129:
+                    return 3.28083989501312;
+                case DisplayUnitType.DUT_PERCENTAGE:
+                    return 100.0;
+                case (DisplayUnitType)94:
+                    return 224.80894309971;
+                case (DisplayUnitType)135:
+                    return 0.0685217658567918;
+                case (DisplayUnitType)102:
+                    return 0.0685217658567918;
+                case (DisplayUnitType)110:
+                    return 0.0685217658567917;
+                case DisplayUnitType.DUT_POUNDS_FORCE_PER_SQUARE_INCH:
+                    return 0.000475845616460903;
+                case DisplayUnitType.DUT_POUNDS_MASS_PER_CUBIC_FOOT:
+                    return 2.20462262184878;
+                case DisplayUnitType.DUT_POUNDS_MASS_PER_CUBIC_INCH:
+                    return 0.00127582327653286;
+                case (DisplayUnitType)147:
+                    return 7936.64143865559;
+                case (DisplayUnitType)130:
+                    return 2.20462262184878;
+                case (DisplayUnitType)191:
+                    return 2.20462262184878;
+                case (DisplayUnitType)118:
+                    return 0.0685217658567918;
+                case (DisplayUnitType)146:
+                    return 0.0685217658567918;
+                case DisplayUnitType.DUT_RANKINE:
+                    return 1.8;
+                case DisplayUnitType.DUT_SQUARE_CENTIMETERS:
+                    return 929.0304;
+                case DisplayUnitType.DUT_SQUARE_FEET:
+                    return 1.0;
+                case (DisplayUnitType)122:
+                    return 14593.9029372064;
+                case DisplayUnitType.DUT_SQUARE_INCHES:
+                    return 144.0;
+                case DisplayUnitType.DUT_SQUARE_METERS:
+                    return 0.09290304;
+                case (DisplayUnitType)121:
+                    return 304.8;
+                case DisplayUnitType.DUT_SQUARE_MILLIMETERS:
+                    return 92903.04;
+                case DisplayUnitType.DUT_THERMS:
+                    return 8.80547457016663E-10;
+                case (DisplayUnitType)93:
+                    return 3.10810655372411E-05;
+                case (DisplayUnitType)101:
+                    return 0.000101971999794098;
+                case (DisplayUnitType)109:
+                    return 0.000334553805098747;
+                case (DisplayUnitType)117:
+                    return 9.47350877575109E-06;
+                case (DisplayUnitType)145:
+                    return 3.10810655372411E-05;
+                case DisplayUnitType.DUT_VOLTS:
+                    return 0.09290304;
+                case DisplayUnitType.DUT_VOLT_AMPERES:
+                    return 0.09290304;
+                case DisplayUnitType.DUT_WATTS:
+                    return 0.09290304;
+                case DisplayUnitType.DUT_WATTS_PER_SQUARE_FOOT:
+                    return 0.09290304;
+                case DisplayUnitType.DUT_WATTS_PER_SQUARE_METER:
+                    return 1.0;
+                default:
+                    return 1.0;
+            }
+        }
+
+        public enum RaportType
+        {
+            CSV,
+            PDF,
+            XLS
+        }
+
+        /// <summary>
+        /// Per-wall data shared by every beam placed over one hole. Only Currentbeam and beamNumber
+        /// change between beams.
+        /// </summary>
+        private class AddbeamParameters
+        {
+            public Wall Wall { get; set; }
+
+            public HoleType hole { get; set; }
+
+            public BeamType Currentbeam { get; set; }
+
+            public int beamNumber { get; set; }
+
+            public global::Autodesk.Revit.DB.Line CoreCenter { get; set; }
+
+            public global::Autodesk.Revit.DB.Line WallCenter { get; set; }
+
+            public Extensions.WallStructure WallStructure { get; set; }
+
+            public double Angle { get; set; }
+        }
+
+        /// <summary>
+        /// Keeps the text and severity of the last failure message it processed.
+        /// </summary>
+        public class FailureHandler : IFailuresPreprocessor
+        {
+            public string ErrorMessage { get; set; }
+
+            public string ErrorSeverity { get; set; }
+
+            public FailureHandler()
+            {
+                ErrorMessage = "";
+                ErrorSeverity = "";
+            }
+
+            public FailureProcessingResult PreprocessFailures(FailuresAccessor failuresAccessor)
+            {
+                IList<FailureMessageAccessor> failureMessages = failuresAccessor.GetFailureMessages();
+                {
+                    foreach (FailureMessageAccessor item in failureMessages)
+                    {
+                        FailureDefinitionId failureDefinitionId = item.GetFailureDefinitionId();
+                        try
+                        {
+                            ErrorMessage = item.GetDescriptionText();
+                        }
+                        catch
+                        {
+                            ErrorMessage = "Unknown Error";
+                        }
+                        try
+                        {
+                            FailureSeverity severity = item.GetSeverity();
+                            ErrorSeverity = severity.ToString();
+                            if (severity == FailureSeverity.Warning)
+                            {
+                                // ColumnInsideWall warnings are resolved by deleting elements, and
+                                // the commit goes ahead at once. Other warnings are dismissed. Any
+                                // failure more severe than a warning rolls the transaction back.
+                                if (BuiltInFailures.ColumnInsideWallFailures.ColumnInsideWall == failureDefinitionId && failuresAccessor.IsFailureResolutionPermitted(item, FailureResolutionType.DeleteElements))
+                                {
+                                    item.SetCurrentResolutionType(FailureResolutionType.DeleteElements);
+                                    failuresAccessor.ResolveFailures(failureMessages);
+                                    return FailureProcessingResult.ProceedWithCommit;
+                                }
+                                failuresAccessor.DeleteWarning(item);
+                            }
+                            else
+                            {
+                                // Errors are never resolved here. Returning ProceedWithRollBack
+                                // discards the whole transaction.
+                                return FailureProcessingResult.ProceedWithRollBack;
+                            }
+                        }
+                        catch
+                        {
+                        }
+                    }
+                    return FailureProcessingResult.Continue;
+                }
+            }
+        }
+    }
+}
