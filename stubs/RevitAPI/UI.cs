@@ -1,0 +1,79 @@
+/*
+ * Stand-in for the Revit UI API (RevitAPIUI): the command and application interfaces, the
+ * command data the host hands a command, the active document and its selection.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI
+{
+    public enum Result { Succeeded, Cancelled, Failed }
+
+    public interface IExternalCommand
+    {
+        Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements);
+    }
+
+    public interface IExternalApplication
+    {
+        Result OnStartup(UIControlledApplication application);
+        Result OnShutdown(UIControlledApplication application);
+    }
+
+    public class UIControlledApplication { }
+
+    public class RibbonPanel { }
+
+    public class ExternalCommandData
+    {
+        public ExternalCommandData(UIApplication application) { Application = application; }
+        public UIApplication Application { get; }
+    }
+
+    public class UIApplication
+    {
+        public UIApplication(UIDocument activeUIDocument) { ActiveUIDocument = activeUIDocument; }
+        public UIDocument ActiveUIDocument { get; }
+        public ApplicationServices.Application Application => ActiveUIDocument.Document.Application;
+    }
+
+    public class UIDocument
+    {
+        public UIDocument(Document document) { Document = document; }
+        public Document Document { get; }
+        public Autodesk.Revit.UI.Selection.Selection Selection { get; } = new Autodesk.Revit.UI.Selection.Selection();
+    }
+}
+
+namespace Autodesk.Revit.UI.Selection
+{
+    public class Selection
+    {
+        List<ElementId> ids = new List<ElementId>();
+        public ICollection<ElementId> GetElementIds() => ids.ToList();
+        public void SetElementIds(ICollection<ElementId> elementIds) => ids = elementIds.ToList();
+    }
+}
+
+namespace Autodesk.Revit.Attributes
+{
+    public enum TransactionMode { Manual }
+
+    public enum RegenerationOption { Manual }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class TransactionAttribute : Attribute
+    {
+        public TransactionAttribute(TransactionMode mode) { Mode = mode; }
+        public TransactionMode Mode { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public class RegenerationAttribute : Attribute
+    {
+        public RegenerationAttribute(RegenerationOption option) { Option = option; }
+        public RegenerationOption Option { get; }
+    }
+}
