@@ -5,7 +5,7 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using ClassDefinitions;
-using CustomerDataLandarex_DataInterface;
+using CustomerData_DataInterface;
 using RevitUtilitiesLib;
 using System;
 using System.Collections;
@@ -528,16 +528,6 @@ namespace CyveVik
             list2.AddRange(from x in source3
                            select holeFactory.Create(x));
             return BeamClass.BeamsToHoles(list2, beams, wall);
-        }
-
-        private static IEnumerable<HoleInstance> GetProfileEditholes(Wall wall, UIApplication uiApplication)
-        {
-            using (ManualResetEvent executeEvent = new ManualResetEvent(initialState: false))
-            {
-                WallOpeningProcessor wallOpeningProcessor = new WallOpeningProcessor(wall, executeEvent);
-                wallOpeningProcessor.Execute(uiApplication);
-            }
-            return WallOpeningProcessor.Extractedholes;
         }
 
         public static void SelectHole(ExternalCommandData commandDat, HoleType hole)

@@ -26,9 +26,13 @@ namespace Autodesk.Revit.DB
 
         internal IEnumerable<Element> Elements => elements.Values.ToList();
 
+        int lastId;
+
+        /// <summary>Adds the element with the given id, or the next unused one; ids are never reused.</summary>
         internal T Add<T>(T element, int id = 0) where T : Element
         {
-            id = id > 0 ? id : elements.Count == 0 ? 1 : elements.Keys.Max() + 1;
+            id = id > 0 ? id : lastId + 1;
+            lastId = Math.Max(lastId, id);
             element.Id = new ElementId(id);
             element.Document = this;
             elements[id] = element;
