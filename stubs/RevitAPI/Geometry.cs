@@ -58,7 +58,7 @@ namespace Autodesk.Revit.DB
 
         public XYZ GetEndPoint(int index) => index == 0 ? start : end;
 
-        internal double Length => start.DistanceTo(end);
+        public double Length => start.DistanceTo(end);
 
         /// <summary>The nearest point of the bound curve; Parameter is its distance from the start.</summary>
         public IntersectionResult Project(XYZ point)
