@@ -65,7 +65,7 @@ namespace Autodesk.Revit.DB
         {
             XYZ direction = (end - start).Normalize();
             double t = Math.Max(0, Math.Min(Length, (point - start).DotProduct(direction)));
-            return new IntersectionResult { Parameter = t, XYZPoint = start + direction * t };
+            return new IntersectionResult { Parameter = t };
         }
 
         public double ComputeNormalizedParameter(double parameter) => parameter / Length;
@@ -92,7 +92,6 @@ namespace Autodesk.Revit.DB
     public class IntersectionResult
     {
         public double Parameter { get; internal set; }
-        public XYZ XYZPoint { get; internal set; }
     }
 
     public class Transform

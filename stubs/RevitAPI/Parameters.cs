@@ -64,7 +64,6 @@ namespace Autodesk.Revit.DB
 
         public string AsString() => value as string;
         public double AsDouble() => value is double d ? d : 0;
-        public int AsInteger() => value is int i ? i : 0;
         public ElementId AsElementId() => value as ElementId ?? ElementId.InvalidElementId;
 
         internal Parameter Copy() => (Parameter)MemberwiseClone();
@@ -95,12 +94,11 @@ namespace Autodesk.Revit.DB
 
     public class DefinitionFile
     {
-        public string Filename { get; private set; }
         public DefinitionGroups Groups { get; } = new DefinitionGroups();
 
         internal static DefinitionFile Read(string path)
         {
-            var file = new DefinitionFile { Filename = path };
+            var file = new DefinitionFile();
             var groups = new Dictionary<string, DefinitionGroup>();
             foreach (string[] f in File.ReadAllLines(path).Select(l => l.Split('\t')))
             {
