@@ -14,6 +14,18 @@ namespace Landarex.AddIn
     /// </summary>
     public class LandarexAddIn : IExternalApplication
     {
+        /// <summary>
+        /// Adds the Landarex panel with one button that runs ShowBrowserCommand.
+        /// </summary>
+        Result IExternalApplication.OnStartup(UIControlledApplication application)
+        {
+            RibbonPanel panel = application.CreateRibbonPanel("Landarex");
+            PushButton button = (PushButton)panel.AddItem(new PushButtonData("Landarex", "Landarex", typeof(LandarexAddIn).Assembly.Location, typeof(ShowBrowserCommand).FullName));
+            button.Image = GetBitmapSource(Properties.Resources.icon16);
+            button.LargeImage = GetBitmapSource(Properties.Resources.Ikona_2);
+            return Result.Succeeded;
+        }
+
         Result IExternalApplication.OnShutdown(UIControlledApplication application)
         {
             // Releases the shared application state when Revit shuts down.
