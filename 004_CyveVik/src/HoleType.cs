@@ -58,6 +58,9 @@ namespace CyveVik
 
         public string Name => string.Join("+", beams.Select(b => b.Name));
 
+        /// <summary>The grid's combo shows this where it does not apply its DisplayMember (Mono).</summary>
+        public override string ToString() => Name;
+
         /// <summary>Total width, length and height, in feet.</summary>
         public XYZ Dimensions => new XYZ(beams.Sum(b => Conv.cm(b.Width)), Conv.cm(beams.Max(b => b.Length)), Conv.cm(beams.Max(b => b.Height)));
     }

@@ -22,9 +22,53 @@ namespace Autodesk.Revit.UI
         Result OnShutdown(UIControlledApplication application);
     }
 
-    public class UIControlledApplication { }
+    /// <summary>The ribbon as the add-in's OnStartup sees it: panels holding push buttons.</summary>
+    public class UIControlledApplication
+    {
+        public List<RibbonPanel> Panels { get; } = new List<RibbonPanel>();
 
-    public class RibbonPanel { }
+        public RibbonPanel CreateRibbonPanel(string panelName)
+        {
+            var panel = new RibbonPanel { Name = panelName };
+            Panels.Add(panel);
+            return panel;
+        }
+    }
+
+    public class RibbonPanel
+    {
+        public string Name { get; set; }
+        public List<PushButton> Items { get; } = new List<PushButton>();
+
+        public RibbonItem AddItem(PushButtonData data)
+        {
+            var button = new PushButton { Data = data };
+            Items.Add(button);
+            return button;
+        }
+    }
+
+    public class RibbonItem { }
+
+    public class PushButton : RibbonItem
+    {
+        public PushButtonData Data { get; set; }
+        public System.Windows.Media.ImageSource Image { get; set; }
+        public System.Windows.Media.ImageSource LargeImage { get; set; }
+    }
+
+    /// <summary>A button that runs the command className from assemblyName.</summary>
+    public class PushButtonData
+    {
+        public PushButtonData(string name, string text, string assemblyName, string className)
+        {
+            Name = name; Text = text; AssemblyName = assemblyName; ClassName = className;
+        }
+        public string Name { get; }
+        public string Text { get; }
+        public string AssemblyName { get; }
+        public string ClassName { get; }
+    }
 
     public class ExternalCommandData
     {
