@@ -15,7 +15,7 @@ namespace Landarex
 
     public static class EventLog
     {
-        static readonly string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Landarex", "Landarex.log");
+        static string file => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Landarex", "Landarex.log");
         static readonly object sync = new object();
 
         /// <summary>
