@@ -49,6 +49,14 @@ namespace Landarex.Tests
             Assert.Equal("Fatal Error: Cannot find BeamTypeSet.", Assert.Throws<Exception>(() => view.Insert()).Message);
         }
     
+        /// <summary>The ribbon's icons, which OnStartup hands to WPF (not run here), come from the add-in's resources.</summary>
+        [Fact]
+        public void TheRibbonIconsAreInTheResources()
+        {
+            var resources = new System.Resources.ResourceManager("Landarex.AddIn.Properties.Resources", typeof(LandarexForm).Assembly);
+            Assert.Equal(new[] { 16, 32 }, new[] { "icon16", "Ikona_2" }.Select(n => ((System.Drawing.Bitmap)resources.GetObject(n)).Width));
+        }
+
         [DbFact]
         public void TheInstalledDatabaseIsSavedAndLoadedAgain()
         {
