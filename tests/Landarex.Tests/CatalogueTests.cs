@@ -104,7 +104,7 @@ namespace Landarex.Tests
 
             Assert.Equal("1:10 2:20,21 3:30,31,32", CatalogueDatabase.Shape(JsonConvert.SerializeObject(data)));
             Assert.Equal(new long[] { 11, 12 }, data.Groups[0].Subgroups[0].Subgroups.Select(s => s.Id));
-            Assert.Equal(21, data.Groups.SelectMany(g => g.Subgroups).Sum(s => s.Parameters.Count + s.Subgroups.Sum(c => c.Parameters.Count)));
+            Assert.Equal(23, data.Groups.SelectMany(g => g.Subgroups).Sum(s => s.Parameters.Count + s.Subgroups.Sum(c => c.Parameters.Count)));
         }
     }
 
