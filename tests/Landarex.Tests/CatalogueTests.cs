@@ -155,6 +155,10 @@ namespace Landarex.Tests
             Assert.Equal((guid, "0,022", 1, 1, ValType.StringType), (parameter.ParameterId, parameter.Value, parameter.RevitGroupId, parameter.InstanceType, parameter.Type));
             using var context = new revitEntities(Settings.connectionString);
             Assert.Equal(lastId + 1, context.SubgroupParameter.Single(p => p.SubgroupId == 41).Id);
+
+            // The same ids again: the save fails, the caller is told, and nothing is written.
+            Assert.ThrowsAny<System.Data.Entity.Infrastructure.DbUpdateException>(() => SaveToDB.UpdateGroupFromExcel(Project, tree, new ArrayList(), 6, "Izolacja -insulation"));
+            Assert.Equal(5, context.Group.Single(g => g.Id == 2).Version);
         }
 
         [DbFact]
@@ -191,6 +195,25 @@ namespace Landarex.Tests
         public void TestConnectionEFGivesNullWhenTheServerAnswers()
         {
             Assert.Null(Settings.TestConnectionEF());
+        }
+
+        [DbFact]
+        public void TestConnectionEFTriesTheServerInitXmlConfigured()
+        {
+            // Init.xml names other.db, a folder SQLite can't open; the config's localhost.db would answer.
+            Directory.CreateDirectory(Path.Combine("configured", "other.db"));
+            File.WriteAllText(Path.Combine("configured", "Init.xml"), File.ReadAllText("Init.xml").Replace("<Adres>localhost.db", "<Adres>other.db"));
+            Environment.CurrentDirectory = "configured";
+            try
+            {
+                Settings.CreateConnectionString(CatalogueDatabase.Project);
+                Assert.EndsWith(" \n Błąd połączenia z bazą danych!", Settings.TestConnectionEF());
+            }
+            finally
+            {
+                Environment.CurrentDirectory = "..";
+                Settings.connectionString = null;
+            }
         }
 
         [DbFact]

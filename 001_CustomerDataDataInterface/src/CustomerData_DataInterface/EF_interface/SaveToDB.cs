@@ -9,6 +9,7 @@ using System.Linq;
 using System.Collections;
 using System;
 using System.Data.Entity;
+using System.Globalization;
 
 namespace CustomerData_DataInterface.EF_interface
 {
@@ -60,14 +61,14 @@ namespace CustomerData_DataInterface.EF_interface
                 foreach (RevitFamilyModel.ExcelParameter item in parameters)
                 {
                     // One Id is requested from GetFromDB.GetSubgroupParameterId per row.
-                    // Convert.ToString on a dynamic picks the overload for the runtime type, so a
-                    // double 2.5 becomes "2,5" under a culture that uses a decimal comma.
+                    // Convert.ToString on a dynamic picks the overload for the runtime type; the
+                    // invariant culture writes a double 2.5 as "2.5" on every machine.
                     var element = new EntityFramework.SubgroupParameter()
                     {
                         Id = GetFromDB.GetSubgroupParameterId(projectName),
                         SubgroupId = item.idTree,
                         Name = item.name,
-                        Value = Convert.ToString((dynamic)item.val),
+                        Value = Convert.ToString((dynamic)item.val, CultureInfo.InvariantCulture),
                         InstanceType = item.instance,
                         ValueType = 0,
                         ParameterId = item.Guid,
@@ -80,14 +81,14 @@ namespace CustomerData_DataInterface.EF_interface
 
 
                 // Any save failure, including the validation exception that SaveContext rethrows,
-                // is swallowed here, so the caller is not told that nothing was written.
+                // reaches the caller, so an import that wrote nothing is not taken for done.
                 try
                 {
                     ContextUtil.SaveContext(_context);
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
             }
         }

@@ -1,7 +1,8 @@
 /*
  * Saves a DbContext and retries until SaveChanges succeeds. On a concurrency conflict, the
- * conflicting entry is reloaded from the database (unless it is newly added) and the loop saves
- * again. Validation failures are rethrown with every message joined into a single text.
+ * conflicting entries are reloaded from the database and the loop saves again; a conflict on a
+ * newly added entry is rethrown. Validation failures are rethrown with every message joined into a
+ * single text.
  */
 using System;
 using System.Data.Entity;
@@ -25,13 +26,17 @@ namespace CustomerData_DataInterface.EntityUtils
                 }
                 catch (DbUpdateConcurrencyException ex)
                 {
-                    // The loop repeats for as long as conflicts keep occurring. Single() expects
-                    // exactly one conflicting entry, and added entries are skipped because there
-                    // is no stored row to reload.
+                    // The loop repeats for as long as conflicts keep occurring. Every conflicting
+                    // entry is reloaded; an added entry has no stored row to reload, and saving it
+                    // again would fail the same way, so its conflict is rethrown.
                     saveFailed = true;
                     //W przypadku napotkania wyjątku wyjątku ponawiany jest zapis do bazy danych
-                    if (ex.Entries.Single().State != EntityState.Added)
-                        ex.Entries.Single().Reload();
+                    foreach (var entry in ex.Entries)
+                    {
+                        if (entry.State == EntityState.Added)
+                            throw;
+                        entry.Reload();
+                    }
                 }
                 catch (System.Data.Entity.Validation.DbEntityValidationException e)
                 {

@@ -3,8 +3,9 @@
  * the database server can be reached. CreateConnectionString reads the server, database,
  * authentication and credential nodes. It builds a SQL Server string, wraps it in an EF entity
  * string and stores the result in the static connectionString field. Other code reuses that field
- * once it is set. TestConnectionEF pings the host part of a context's data source before opening a
- * connection. ListItem pairs display text with any value.
+ * once it is set. TestConnectionEF pings the host part of the configured server, or of the
+ * config's pelrotraEntities2 before one is configured, before opening a connection. ListItem pairs
+ * display text with any value.
  */
 using System;
 using System.Data.Entity.Core.EntityClient;
@@ -54,11 +55,12 @@ namespace CustomerData_DataInterface.EntityUtils
             }
 
             // FileMode.Open throws FileNotFoundException when neither location holds the file.
-            FileStream file = new FileStream(initFile, FileMode.Open, FileAccess.Read);
+            // The file and its reader are closed when this method returns.
+            using FileStream file = new FileStream(initFile, FileMode.Open, FileAccess.Read);
 
             if (file == null)
                 throw new Exception("Couldn't find configuration file Init.xml");
-            XmlTextReader reader = new XmlTextReader(file);
+            using XmlTextReader reader = new XmlTextReader(file);
             // With no resolver, the reader does not fetch external resources such as referenced
             // DTDs.
             reader.XmlResolver = null;
@@ -170,14 +172,15 @@ namespace CustomerData_DataInterface.EntityUtils
         {
             try
             {
-                // DbContext resolves this string as a connection name or a database name; the
-                // cached connectionString is not used here.
-                using (var _context = new revitEntities("pelrotraEntities2"))
+                // The server CreateConnectionString configured from Init.xml, once it has run;
+                // before that, the connection named pelrotraEntities2 in the program's config.
+                using (var _context = new revitEntities(String.IsNullOrEmpty(connectionString) ? "pelrotraEntities2" : connectionString))
                 {
                     string dataSource = _context.Database.Connection.DataSource;
-                    // Drops a named instance before pinging: "srv\SQLEXPRESS" pings "srv", and a
-                    // data source without a backslash is pinged whole.
-                    int instanceIndex = dataSource.IndexOf("\\");
+                    // Drops a protocol prefix, a named instance and a port before pinging:
+                    // "tcp:srv\SQLEXPRESS,1433" pings "srv", and a plain host name is pinged whole.
+                    dataSource = dataSource.Substring(dataSource.IndexOf(':') + 1);
+                    int instanceIndex = dataSource.IndexOfAny(new[] { '\\', ',' });
                     if (TryPing(instanceIndex < 0 ? dataSource : dataSource.Substring(0, instanceIndex)))
                     {
                         _context.Database.Connection.Open();
@@ -209,9 +212,11 @@ namespace CustomerData_DataInterface.EntityUtils
         /// </summary>
         public static bool TryPing(string serverName)
         {
-            Ping myPing = new Ping();
-            PingReply reply = myPing.Send(serverName);
-            return reply.Status == IPStatus.Success;
+            using (Ping myPing = new Ping())
+            {
+                PingReply reply = myPing.Send(serverName);
+                return reply.Status == IPStatus.Success;
+            }
         }
 
         /// <summary>
