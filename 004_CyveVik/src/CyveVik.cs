@@ -168,7 +168,7 @@ namespace CyveVik
 
         /// <summary>
         /// Copies the wall types named "Wall 1" from the template into the document. Nothing is
-        /// copied when there is no match.
+        /// copied when there is no match. The template is closed again.
         /// </summary>
         private static void LoadWallType(Document Document, string path)
         {
@@ -188,11 +188,13 @@ namespace CyveVik
             {
                 global::Autodesk.Revit.DB.ElementTransformUtils.CopyElements(document, list, Document, Transform.Identity, options);
             }
+            document.Close(false);
         }
 
         /// <summary>
         /// Copies materials named name from the template document. A blank name copies every
-        /// material. Returns the first copied id, or null when nothing matched.
+        /// material. Returns the first copied id, or null when nothing matched. The template is closed
+        /// again.
         /// </summary>
         private static ElementId LoadMaterialType(Document Document, string path, string name)
         {
@@ -207,11 +209,13 @@ namespace CyveVik
                 }
             }
             CopyPasteOptions options = new CopyPasteOptions();
+            ElementId copied = null;
             if (list.Count > 0)
             {
-                return global::Autodesk.Revit.DB.ElementTransformUtils.CopyElements(document, list, Document, Transform.Identity, options).First();
+                copied = global::Autodesk.Revit.DB.ElementTransformUtils.CopyElements(document, list, Document, Transform.Identity, options).First();
             }
-            return null;
+            document.Close(false);
+            return copied;
         }
 
         private static WallType CheckForExistingWallType(string newWallTypeName, UIApplication uiApplication)
@@ -241,7 +245,7 @@ namespace CyveVik
 
         /// <summary>
         /// Replaces every layer of the type: an optional insulation layer, which becomes the single
-        /// interior shell layer, followed by one structural core layer. Thickness and material come
+        /// exterior shell layer, followed by one structural core layer. Thickness and material come
         /// from paramlist. If paramlist lacks them, they default to 100 mm and "material landarex".
         /// Materials missing from the project are copied from the template file.
         /// </summary>
@@ -271,7 +275,7 @@ namespace CyveVik
             Element element = null;
             ElementId materialId = null;
             CompoundStructureLayer compoundStructureLayer = null;
-            int shellLayersInside = 0;
+            int shellLayersOutside = 0;
             if (!string.IsNullOrEmpty(insulationName))
             {
                 element = FindType(document, insulationName, first: true, typeof(Material));
@@ -286,7 +290,7 @@ namespace CyveVik
                 // Insulation thickness is in millimetres. For example, 100 mm gives 0.328.
                 compoundStructureLayer = new CompoundStructureLayer(insulationThickness / ImperialDutRatio(DisplayUnitType.DUT_MILLIMETERS), MaterialFunctionAssignment.Insulation, materialId);
                 list.Add(compoundStructureLayer);
-                shellLayersInside = 1;
+                shellLayersOutside = 1;
             }
             element = FindType(document, text, first: true, typeof(Material));
             if (element == null)
@@ -300,10 +304,10 @@ namespace CyveVik
             compoundStructureLayer = new CompoundStructureLayer(val / ImperialDutRatio(DisplayUnitType.DUT_MILLIMETERS), MaterialFunctionAssignment.Structure, materialId);
             list.Add(compoundStructureLayer);
             compoundStructure.SetLayers(list);
-            // One interior shell layer marks the insulation as outside the core. Zero is used when
-            // there is no insulation.
-            compoundStructure.SetNumberOfShellLayers(ShellLayerType.Interior, shellLayersInside);
-            compoundStructure.SetNumberOfShellLayers(ShellLayerType.Exterior, 0);
+            // Layers run from the exterior face, so one exterior shell layer marks the insulation
+            // as outside the core. Zero is used when there is no insulation.
+            compoundStructure.SetNumberOfShellLayers(ShellLayerType.Interior, 0);
+            compoundStructure.SetNumberOfShellLayers(ShellLayerType.Exterior, shellLayersOutside);
             // An invalid structure throws with every error joined line by line. The caller's
             // transaction then ends uncommitted.
             if (!compoundStructure.IsValid(app.ActiveUIDocument.Document, out var errors, out var swaps))
@@ -569,11 +573,17 @@ namespace CyveVik
                 // Beams previously placed for this hole are deleted first, only those still
                 // resolving to family instances. The hole's recorded beam ids are then cleared, so
                 // each call replaces rather than adds.
+                double replacedArea = 0.0;
                 if (hole.CurrentBeams.Count > 0)
                 {
                     IList<ElementId> list = hole.CurrentBeams.Where((ElementId x) => doc.Document.GetElement(x) is FamilyInstance).ToList();
                     if (list != null && list.Count > 0)
                     {
+                        // The replaced set's area, as it was added below from its lintel type, named
+                        // in the lintel's SLBT_BeamType, is taken off the wall's SLBT_Beams_m2 again.
+                        string replacedName = new Params(doc.Document.GetElement(list[0]), "SLBT_BeamType").AsString();
+                        BeamType replaced = hole.PossibleBeams.SelectMany(s => s.beams).FirstOrDefault(b => b.Name == replacedName);
+                        replacedArea = replaced == null ? 0.0 : (double)replaced.Height * (double)replaced.Length / 10000.0;
                         doc.Document.Delete(list);
                     }
                     hole.CurrentBeams.Clear();
@@ -602,7 +612,7 @@ namespace CyveVik
                 if (parameter != null)
                 {
                     double num = Convert.ToDouble(parameter.AsString());
-                    num += (double)addbeamParameters.Currentbeam.Height * (double)addbeamParameters.Currentbeam.Length / 10000.0;
+                    num += (double)addbeamParameters.Currentbeam.Height * (double)addbeamParameters.Currentbeam.Length / 10000.0 - replacedArea;
                     parameter.Set(num.ToString());
                 }
                 transaction.Commit();
@@ -732,10 +742,9 @@ namespace CyveVik
                 string text = (holeInstance.Id.ToString());
                 // The host stores one entry per opening, separated by '^'. Each entry is
                 // "holeId;name-id;name-id…". For example, "1203;U36-55^1310;L24-61". The entry is
-                // found by its hole id prefix. If two entries share that prefix, SingleOrDefault
-                // throws.
+                // found by its hole id and the ';' after it, so hole 12 does not take hole 1203's.
                 List<string> list = (params3.AsString() ?? "").Split('^').ToList();
-                string text2 = list.SingleOrDefault((string x) => x.StartsWith(text));
+                string text2 = list.SingleOrDefault((string x) => x.StartsWith(text + ";"));
                 var    stringBuilder3 = new StringBuilder(text2);
                 var index = -1;
                 if (!string.IsNullOrEmpty(text2))
@@ -798,6 +807,10 @@ namespace CyveVik
             if (foundBefore == null)
             {
                 familySymbol = FindSymbol(rfapath, commandDat.Application.ActiveUIDocument.Document, text, BuiltInCategory.OST_StructuralFraming, typeof(FamilySymbol));
+                if (familySymbol == null)
+                {
+                    throw new FileNotFoundException("Family file not found: " + Path.Combine(rfapath, text + ".rfa"));
+                }
                 // If the symbol found or loaded has a different name from the one asked for, it is
                 // duplicated under the requested name, so later lookups by name hit it directly.
                 if (duplicate && !(familySymbol == null) && !((Element)familySymbol).Name.Equals(text))
@@ -817,6 +830,10 @@ namespace CyveVik
                 // equal to the beam's X dimension. SetPositionAndRotation later moves and turns
                 // it.
                 Curve curve = global::Autodesk.Revit.DB.Line.CreateBound(new global::Autodesk.Revit.DB.XYZ((0.0 - dimensions.X) / 2.0, 0.0, 0.0), new global::Autodesk.Revit.DB.XYZ(dimensions.X / 2.0, 0.0, 0.0));
+                if (!familySymbol.IsActive)
+                {
+                    familySymbol.Activate();
+                }
                 familyInstance = commandDat.Application.ActiveUIDocument.Document.Create.NewFamilyInstance(curve, familySymbol, null, StructuralType.NonStructural);
             }
             else if (familySymbol.Family.FamilyPlacementType == FamilyPlacementType.CurveDrivenStructural)

@@ -193,12 +193,13 @@ namespace CyveVik
 
       if (denominator == 0 && denominatorNumerator1 == 0)
       {
-        // The chained XOR of the endpoint sign tests decides overlap separately on each axis, so a
-        // vertical collinear pair is settled by Y alone.
-        bool overlappingX = (((q1.X - p1.X < 0) != (q1.X - p2.X < 0)) != (q2.X - p1.X < 0)) != (q2.X - p2.X < 0);
-        bool overlappingY = (((q1.Y - p1.Y < 0) != (q1.Y - p2.Y < 0)) != (q2.Y - p1.Y < 0)) != (q2.Y - p2.Y < 0);
+        // Collinear segments overlap when their extents overlap on both axes; on a vertical or a
+        // horizontal pair one axis is a single shared value, so the other settles it. One segment
+        // inside the other and touching ends both count.
+        bool overlappingX = Math.Max(Math.Min(p1.X, p2.X), Math.Min(q1.X, q2.X)) <= Math.Min(Math.Max(p1.X, p2.X), Math.Max(q1.X, q2.X));
+        bool overlappingY = Math.Max(Math.Min(p1.Y, p2.Y), Math.Min(q1.Y, q2.Y)) <= Math.Min(Math.Max(p1.Y, p2.Y), Math.Max(q1.Y, q2.Y));
 
-        if (overlappingX || overlappingY)
+        if (overlappingX && overlappingY)
           return LinesIntersectionState.CollinearOverlapping;
         else
           return LinesIntersectionState.CollinearDisjoint;

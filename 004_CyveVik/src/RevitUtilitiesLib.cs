@@ -32,20 +32,20 @@ namespace RevitUtilitiesLib
             }
             CompoundStructure structure = wall.WallType.GetCompoundStructure();
             IList<CompoundStructureLayer> layers = structure.GetLayers();
-            double interior = layers.Take(structure.GetNumberOfShellLayers(ShellLayerType.Interior)).Sum(l => l.Width);
-            double exterior = layers.Reverse().Take(structure.GetNumberOfShellLayers(ShellLayerType.Exterior)).Sum(l => l.Width);
+            double exterior = layers.Take(structure.GetNumberOfShellLayers(ShellLayerType.Exterior)).Sum(l => l.Width);
+            double interior = layers.Reverse().Take(structure.GetNumberOfShellLayers(ShellLayerType.Interior)).Sum(l => l.Width);
             XYZ offset = wall.Orientation * ((interior - exterior) / 2);
             return Line.CreateBound(line.GetEndPoint(0) + offset, line.GetEndPoint(1) + offset);
         }
 
-        /// <summary>The wall's layers, or only its core's.</summary>
+        /// <summary>The wall's layers from the exterior face, or only its core's.</summary>
         public static WallStructure GetStructure(this Wall wall, bool coreOnly)
         {
             CompoundStructure structure = wall.WallType.GetCompoundStructure();
             IList<CompoundStructureLayer> layers = structure.GetLayers();
             int interior = coreOnly ? structure.GetNumberOfShellLayers(ShellLayerType.Interior) : 0;
             int exterior = coreOnly ? structure.GetNumberOfShellLayers(ShellLayerType.Exterior) : 0;
-            return new WallStructure { Layers = layers.Skip(interior).Take(layers.Count - interior - exterior).ToList() };
+            return new WallStructure { Layers = layers.Skip(exterior).Take(layers.Count - interior - exterior).ToList() };
         }
     }
 

@@ -45,6 +45,9 @@ namespace Autodesk.Revit.DB
 
         public void Regenerate() { }
 
+        /// <summary>An in-memory document holds no file open, so closing it releases nothing.</summary>
+        public bool Close(bool saveModified) => true;
+
         /// <summary>
         /// Loads the family file as a structural framing (lintel) family placed along a curve, named
         /// after the file, with one type of the same name. The file's content is not read. False
@@ -135,12 +138,12 @@ namespace Autodesk.Revit.Creation
         readonly DB.Document document;
         internal Document(DB.Document document) { this.document = document; }
 
-        /// <summary>An instance placed along the curve, on the level.</summary>
-        public FamilyInstance NewFamilyInstance(Curve curve, FamilySymbol symbol, Level level, StructuralType structuralType) =>
-            document.Add(new FamilyInstance { Symbol = symbol, Name = symbol.Name, Location = new LocationCurve { Curve = curve }, LevelId = level?.Id ?? ElementId.InvalidElementId });
+        /// <summary>An instance placed along the curve, on the level; as in Revit, the symbol must be active.</summary>
+        public FamilyInstance NewFamilyInstance(Curve curve, FamilySymbol symbol, Level level, StructuralType structuralType) => !symbol.IsActive
+            ? throw new ArgumentException("The symbol is not active.") : document.Add(new FamilyInstance { Symbol = symbol, Name = symbol.Name, Location = new LocationCurve { Curve = curve }, LevelId = level?.Id ?? ElementId.InvalidElementId });
 
-        /// <summary>An instance placed at the point, hosted by host.</summary>
-        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, StructuralType structuralType) =>
-            document.Add(new FamilyInstance { Symbol = symbol, Name = symbol.Name, Location = new LocationPoint { Point = location }, Host = host, LevelId = host?.LevelId ?? ElementId.InvalidElementId });
+        /// <summary>An instance placed at the point, hosted by host; as in Revit, the symbol must be active.</summary>
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, StructuralType structuralType) => !symbol.IsActive
+            ? throw new ArgumentException("The symbol is not active.") : document.Add(new FamilyInstance { Symbol = symbol, Name = symbol.Name, Location = new LocationPoint { Point = location }, Host = host, LevelId = host?.LevelId ?? ElementId.InvalidElementId });
     }
 }

@@ -228,7 +228,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>Layers listed from the interior face: the first interior-shell count are the interior shell, the last exterior-shell count the exterior shell, the rest the core.</summary>
+    /// <summary>Layers listed from the exterior face, as in Revit: the first exterior-shell count are the exterior shell, the last interior-shell count the interior shell, the rest the core.</summary>
     public class CompoundStructure
     {
         List<CompoundStructureLayer> layers = new List<CompoundStructureLayer>();

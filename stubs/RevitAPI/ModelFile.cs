@@ -7,7 +7,7 @@
  *   material  <id>  <name>
  *   level     <id>  <name>
  *   walltype  <id>  <name>  Exterior|Interior  <interior shell layers>  <exterior shell layers>  <layers>
- *             (layers from the interior face, comma-separated, each <width>:Structure|Insulation:<material id or ->)
+ *             (layers from the exterior face, comma-separated, each <width>:Structure|Insulation:<material id or ->)
  *   wall      <id>  <name>  <wall type id>  <level id>  <x,y start>  <x,y end>  <height>
  *             (the wall's centre line, at z = 0)
  *   family    <id>  <name>  <category>  Hosted|CurveBased|CurveDrivenStructural
@@ -88,6 +88,7 @@ namespace Autodesk.Revit.DB
                         break;
                     case "instance":
                         var symbolOf = (FamilySymbol)Get(2);
+                        symbolOf.Activate();   // a placed type is active
                         XYZ[] points = f[5].Split(';').Select(Point).ToArray();
                         doc.Add(new FamilyInstance { Symbol = symbolOf, Name = symbolOf.Name, Host = Get(3), LevelId = Id(f[4]) ?? ElementId.InvalidElementId,
                             Location = points.Length == 1 ? new LocationPoint { Point = points[0] } : new LocationCurve { Curve = Line.CreateBound(points[0], points[1]) } }, id);

@@ -69,6 +69,9 @@ namespace Landarex.Tests
             Assert.Equal(new[] { 100.0, 240.0 }, layers.Select(l => Mm(l.Width)));
             Assert.Equal(new[] { "Wool", "material landarex" }, layers.Select(l => Doc(data).GetElement(l.MaterialId).Name));
             Assert.Equal(new[] { MaterialFunctionAssignment.Insulation, MaterialFunctionAssignment.Structure }, layers.Select(l => l.Function).ToArray());
+            // Layers run from the exterior face: the insulation is the exterior shell, the block the core.
+            var structure = type.GetCompoundStructure();
+            Assert.Equal((1, 0), (structure.GetNumberOfShellLayers(ShellLayerType.Exterior), structure.GetNumberOfShellLayers(ShellLayerType.Interior)));
             Assert.Equal(240, Mm(type.get_Parameter(new Guid(Thickness)).AsDouble()));
             Assert.Equal(0.5, type.get_Parameter(new Guid(Lambda)).AsDouble());
             Assert.Equal(2 / 0.09290304, type.get_Parameter(new Guid(FaceArea)).AsDouble(), 9);
@@ -203,6 +206,26 @@ namespace Landarex.Tests
             var second = new FilteredElementCollector(Doc(data)).OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance)).Single();
             Assert.NotEqual(first.Id, second.Id);
             Assert.Equal(string.Format(onWall, second.Id), wall.LookupParameter("SLBT_BeamType").AsString());
+            Assert.Equal(0.288, double.Parse(wall.get_Parameter(new Guid(BeamsM2)).AsString()), 9);
+        }
+
+        [Fact]
+        public void AddbeamActivatesACurveBasedFamilyAndKeepsEachOpeningsRecord()
+        {
+            // The project has the L24 family, placed along a curve, and no instance of it: its type is not active.
+            var data = Open("level\t1\tL\nmaterial\t2\tBrick\nwalltype\t3\tBrick 120\tInterior\t0\t0\t120:Structure:2\n"
+                + "wall\t4\tW\t3\t1\t0,0\t6000,0\t2800\nfamily\t6\tL24\tOST_StructuralFraming\tCurveBased\nsymbol\t7\tL24\t6\t-\t-\n"
+                + "opening\t5\t4\t1000,0,0\t1800,0,2000\nopening\t50\t4\t3000,0,0\t3800,0,2000\n");
+            var wall = Get<Wall>(data, 4);
+            foreach (int index in new[] { 1, 0 })   // opening 50, then opening 5, whose id begins 50's
+            {
+                var hole = CyveVik.CyveVik.GetWallHoles(data, DataDir, Beams, wall).ElementAt(index);
+                hole.SelectedBeams = hole.PossibleBeams.Single(s => s.Name == "L24");
+                CyveVik.CyveVik.Addbeam(data, DataDir, BeamsDir, hole);
+            }
+
+            var ids = new FilteredElementCollector(Doc(data)).OfCategory(BuiltInCategory.OST_StructuralFraming).OfClass(typeof(FamilyInstance)).Select(e => e.Id).ToList();
+            Assert.Equal(string.Format("^50;L24-{0}^5;L24-{1}", ids[0], ids[1]), wall.LookupParameter("SLBT_BeamType").AsString());
         }
 
         [Theory]
