@@ -32,7 +32,7 @@ namespace Landarex.AddIn
         {
             this.InitializeComponent();
             this.bnormal = new SolidBrush(this.normal);
-            this.tabControl.SelectedIndex = 2;
+            this.tabControl.SelectedTab = this.tabPage3;
         }
 
         public DbNode SelectedItem
@@ -585,6 +585,7 @@ namespace Landarex.AddIn
             this.itemsTV.Name = "itemsTV";
             this.itemsTV.Size = new System.Drawing.Size(208, 449);
             this.itemsTV.TabIndex = 1;
+            this.itemsTV.DrawMode = TreeViewDrawMode.OwnerDrawText;
             this.itemsTV.DrawNode += new DrawTreeNodeEventHandler(this.itemsTV_DrawNode);
             this.itemsTV.AfterSelect += new TreeViewEventHandler(this.itemsTV_AfterSelect);
             this.itemsTV.MouseDown += new MouseEventHandler(this.itemsTV_MouseDown);

@@ -56,108 +56,112 @@ namespace Landarex.AddIn
             }
 
 
-            // These handlers are removed after the dialog closes; any new subscription needs a
-            // matching removal at the end of this method.
+            // These handlers are removed after the dialog closes, also when an action throws; any
+            // new subscription needs a matching removal in the finally block below.
             app.ApplicationForm.DatabaseLoaded += DatabaseLoad;
             app.ApplicationForm.HoleSelected += HoleSelect;
             app.ApplicationForm.ReportPrompt += GenerateReport;
 
-            #region Window input support
-
-            // Kept in fields because the form's event handlers run later and have no other access
-            // to the command data or the selection.
-            this.commandData = commandData;
-            this.selection = commandData.Application.ActiveUIDocument.Selection;
-
-            if (selection != null)
+            try
             {
-                // Only walls are kept from the current selection; other selected elements are
-                // ignored by every action below.
-                selectedWalls = selection
-                    .GetElementIds()
-                    .Select(x => commandData.Application.ActiveUIDocument.Document.GetElement(x))
-                    .OfType<Wall>()
-                    .ToList();
+                #region Window input support
 
-                if(selectedWalls.Count > 0)
+                // Kept in fields because the form's event handlers run later and have no other access
+                // to the command data or the selection.
+                this.commandData = commandData;
+                this.selection = commandData.Application.ActiveUIDocument.Selection;
+
+                if (selection != null)
                 {
-                    // The material parameter is looked up by this fixed shared-parameter GUID, and
-                    // only the first selected wall's type is read to prefill the form.
-                    var wallMaterialGuid = new Guid("0a1819c5-904b-4cf4-9c26-0ab4af442390");
-                    var wallMaterialParam = selectedWalls[0].WallType.get_Parameter(wallMaterialGuid);
+                    // Only walls are kept from the current selection; other selected elements are
+                    // ignored by every action below.
+                    selectedWalls = selection
+                        .GetElementIds()
+                        .Select(x => commandData.Application.ActiveUIDocument.Document.GetElement(x))
+                        .OfType<Wall>()
+                        .ToList();
 
-                    if(wallMaterialParam != null)
+                    if(selectedWalls.Count > 0)
                     {
-                        var id = wallMaterialParam.AsElementId();
-                        // An id of -1 means the parameter holds no element, so the material field
-                        // is left as it is.
-                        if (id.IntegerValue != -1)
+                        // The material parameter is looked up by this fixed shared-parameter GUID, and
+                        // only the first selected wall's type is read to prefill the form.
+                        var wallMaterialGuid = new Guid("0a1819c5-904b-4cf4-9c26-0ab4af442390");
+                        var wallMaterialParam = selectedWalls[0].WallType.get_Parameter(wallMaterialGuid);
+
+                        if(wallMaterialParam != null)
                         {
-                            app.ApplicationForm.SetFormData("material", commandData.Application.ActiveUIDocument.Document.GetElement(id).Name);
+                            var id = wallMaterialParam.AsElementId();
+                            // An id of -1 means the parameter holds no element, so the material field
+                            // is left as it is.
+                            if (id.IntegerValue != -1)
+                            {
+                                app.ApplicationForm.SetFormData("material", commandData.Application.ActiveUIDocument.Document.GetElement(id).Name);
+                            }
                         }
                     }
                 }
-            }
 
-            #endregion
+                #endregion
 
 
-            // Load database and show form
-            app.ApplicationForm.LoadDatabase(app.Database);
+                // Load database and show form
+                app.ApplicationForm.LoadDatabase(app.Database);
 
-            // The form's result is read only when the dialog returns OK; any other outcome skips
-            // every action but still unsubscribes the handlers.
-            if (app.ApplicationForm.ShowDialog() == DialogResult.OK)
-            {
-                switch (app.ApplicationForm.FormResult)
+                // The form's result is read only when the dialog returns OK; any other outcome skips
+                // every action but still unsubscribes the handlers.
+                if (app.ApplicationForm.ShowDialog() == DialogResult.OK)
                 {
-                    case LandarexFormResult.Cancelled:
-                        break;
-                    case LandarexFormResult.InsertWall:
-                        DbNode blockType = app.ApplicationForm.GetFormData<DbNode>("block");
-                        // Insulation is optional; an empty node stands in when none was chosen, so
-                        // SetWallType can read its name without a null check.
-                        DbNode insulationType = app.ApplicationForm.GetFormData<DbNode>("insulation") ?? new();
-                        double insulationThickness = app.ApplicationForm.GetFormData<double>("thickness");
+                    switch (app.ApplicationForm.FormResult)
+                    {
+                        case LandarexFormResult.Cancelled:
+                            break;
+                        case LandarexFormResult.InsertWall:
+                            DbNode blockType = app.ApplicationForm.GetFormData<DbNode>("block");
+                            // Insulation is optional; an empty node stands in when none was chosen, so
+                            // SetWallType can read its name without a null check.
+                            DbNode insulationType = app.ApplicationForm.GetFormData<DbNode>("insulation") ?? new();
+                            double insulationThickness = app.ApplicationForm.GetFormData<double>("thickness");
 
-                        SetWallType(commandData, blockType, insulationType, insulationThickness);
-                        break;
-                    case LandarexFormResult.InsertBeams:
+                            SetWallType(commandData, blockType, insulationType, insulationThickness);
+                            break;
+                        case LandarexFormResult.InsertBeams:
 
-                        //Multiple Beams
-                        List<HoleType> holes = app.ApplicationForm.GetFormData<List<HoleType>>("holes");
+                            //Multiple Beams
+                            List<HoleType> holes = app.ApplicationForm.GetFormData<List<HoleType>>("holes");
 
-                        // Only the leaf nodes of the beam tree are passed on, because the inner
-                        // nodes are groupings rather than beam entries.
-                        List<DbNode> beams = DbNode.FindLeafs(app.ApplicationForm.GetFormData<DbNode>("beams"));
+                            // Only the leaf nodes of the beam tree are passed on, because the inner
+                            // nodes are groupings rather than beam entries.
+                            List<DbNode> beams = DbNode.FindLeafs(app.ApplicationForm.GetFormData<DbNode>("beams"));
                         
-                        InsertBeams(commandData, holes, beams);
+                            InsertBeams(commandData, holes, beams);
 
-                        break;
-                    case LandarexFormResult.LoadMaterial:
-                        DbNode blockTypeName = app.ApplicationForm.GetFormData<DbNode>("block");
+                            break;
+                        case LandarexFormResult.LoadMaterial:
+                            DbNode blockTypeName = app.ApplicationForm.GetFormData<DbNode>("block");
 
-                        // Both outcomes are logged at Info level; failure to load is not reported
-                        // as an error.
-                        if (CyveVik.CyveVik.LoadMaterial(commandData, blockTypeName.Name, LandarexApplication.DataDirectory))
-                        {
-                            EventLog.Message(string.Format("Material {0} loaded", blockTypeName.Name), MessageType.Info);
-                        }
-                        else
-                        {
-                            EventLog.Message(string.Format("Material {0} not loaded", blockTypeName.Name), MessageType.Info);
-                        }
+                            // Both outcomes are logged at Info level; failure to load is not reported
+                            // as an error.
+                            if (CyveVik.CyveVik.LoadMaterial(commandData, blockTypeName.Name, LandarexApplication.DataDirectory))
+                            {
+                                EventLog.Message(string.Format("Material {0} loaded", blockTypeName.Name), MessageType.Info);
+                            }
+                            else
+                            {
+                                EventLog.Message(string.Format("Material {0} not loaded", blockTypeName.Name), MessageType.Info);
+                            }
 
-                        break;
-                    default:
-                        break;
+                            break;
+                        default:
+                            break;
+                    }
                 }
             }
-
-
-            app.ApplicationForm.DatabaseLoaded -= DatabaseLoad;
-            app.ApplicationForm.HoleSelected -= HoleSelect;
-            app.ApplicationForm.ReportPrompt -= GenerateReport;
+            finally
+            {
+                app.ApplicationForm.DatabaseLoaded -= DatabaseLoad;
+                app.ApplicationForm.HoleSelected -= HoleSelect;
+                app.ApplicationForm.ReportPrompt -= GenerateReport;
+            }
 
             return Result.Succeeded;
         }

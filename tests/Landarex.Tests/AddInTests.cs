@@ -162,5 +162,20 @@ namespace Landarex.Tests
             bool material = new FilteredElementCollector(Doc).OfClass(typeof(Material)).Any(m => m.Name == "Bloczek 240");
             Assert.Equal(model, $"{walls}|{lintels}|{material}");
         }
+
+        [DbFact]
+        public void ARunThatThrowsStillDetachesItsHandlersFromTheSharedForm()
+        {
+            // A catalogue without blocks: Wczytaj materiał has no block to load, and the command throws.
+            var catalogue = GetFromDB.AllCustomerData(CatalogueDatabase.Project);
+            catalogue.Groups.RemoveAll(g => g.Name.Contains("-block"));
+            LandarexApplication.Instance.SetDatabase(new LandarexDatabase(catalogue));
+            this.Press(null, "loadMaterialButton");
+
+            Assert.Throws<NullReferenceException>(() => this.Execute());
+            LandarexForm form = LandarexApplication.Instance.ApplicationForm;
+            Assert.All(new[] { "DatabaseLoaded", "HoleSelected", "ReportPrompt" },
+                name => Assert.Null(typeof(LandarexForm).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(form)));
+        }
     }
 }
