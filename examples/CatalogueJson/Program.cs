@@ -1,6 +1,7 @@
 /*
- * Example of 001 as a library: prints the catalogue's group list, then the update from the version given
- * on the command line on, both as JSON, from the database that the Init.xml in the program's folder names.
+ * Example of CustomerDataDataInterface as a library: prints the catalogue's group list, then the
+ * update from the version given on the command line on, both as JSON, from the database that the
+ * Init.xml in the program's folder names.
  * Usage: CatalogueJson.exe <version>
  */
 using System;

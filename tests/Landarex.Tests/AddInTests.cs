@@ -14,7 +14,7 @@ using Form = System.Windows.Forms.Form;
 
 namespace Landarex.Tests
 {
-    /// <summary>The add-in (002): the lintel grid, the installed database, and the command driven through its forms.</summary>
+    /// <summary>The add-in: the lintel grid, the installed database, and the command driven through its forms.</summary>
     public class AddInTests
     {
         internal static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();

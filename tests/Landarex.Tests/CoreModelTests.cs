@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Landarex.Tests
 {
-    /// <summary>003's catalogue model and thermal calculations, on nodes built from ClassDefinitions data.</summary>
+    /// <summary>LandarexCore's catalogue model and thermal calculations, on nodes built from ClassDefinitions data.</summary>
     public class CoreModelTests
     {
         static Param P(string name, string value) =>

@@ -1,7 +1,7 @@
 /*
  * First-use dialog: lists the catalogue groups that the customer database offers. Install fetches
- * each group in full through 001 and closes with OK, leaving the result in InstalledDatabase;
- * Cancel closes with Cancel.
+ * each group in full through CustomerDataDataInterface and closes with OK, leaving the result in
+ * InstalledDatabase; Cancel closes with Cancel.
  */
 using System;
 using System.Linq;

@@ -1,6 +1,7 @@
 /*
  * The add-in's shared state: the installed catalogue, the update list fetched from the customer
- * database through 001, and the one browser form that every run of the command shows.
+ * database through CustomerDataDataInterface, and the one browser form that every run of the
+ * command shows.
  */
 using System;
 using System.IO;
@@ -12,7 +13,7 @@ namespace Landarex.AddIn
 {
     public class LandarexApplication
     {
-        /// <summary>The project name under which 001 finds its Init.xml.</summary>
+        /// <summary>The project name under which CustomerDataDataInterface finds its Init.xml.</summary>
         public const string ProjectName = "Landarex";
 
         static LandarexApplication instance;

@@ -1,6 +1,7 @@
 /*
  * The installed catalogue: the customer data groups downloaded through the updater, kept in a local
- * JSON file in the ClassDefinitions shape that 001 sends. Roots gives the groups as DbNode trees.
+ * JSON file in the ClassDefinitions shape that CustomerDataDataInterface sends. Roots gives the
+ * groups as DbNode trees.
  */
 using System.Collections.Generic;
 using System.IO;
