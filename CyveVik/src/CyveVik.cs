@@ -22,21 +22,21 @@ namespace CyveVik
     {
         public static WallType NewWallType(ExternalCommandData commandDat, string apppath, string familytypename, ArrayList paramlist, string insulationName, double insulationThickness = 100, Wall selectedwall = null)
         {
-            global::Autodesk.Revit.DB.Document document = commandDat.Application.ActiveUIDocument.Document;
+            Document document = commandDat.Application.ActiveUIDocument.Document;
             UIApplication uiApplication = commandDat.Application;
-            string text = familytypename;
+            string typeName = familytypename;
             if (!string.IsNullOrEmpty(insulationName))
             {
                 // The type name carries the insulation. For example, "L24" with "Wool" at 100
                 // becomes "L24+Wool_100". Each insulation and thickness pairing therefore gets its
                 // own wall type.
-                text = string.Concat(text, "+", insulationName, "_", insulationThickness.ToString());
+                typeName = string.Concat(typeName, "+", insulationName, "_", insulationThickness.ToString());
             }
-            WallType result = CheckForExistingWallType(text, uiApplication);
+            WallType result = CheckForExistingWallType(typeName, uiApplication);
             using (Transaction transaction = new Transaction(document))
             {
                 transaction.Start("NewWallType and params set");
-                if (result != null && result != null)
+                if (result != null)
                 {
                     // An existing type with this name is reused as is: only the selected wall is
                     // retyped, and the parameter values are not written again.
@@ -61,13 +61,13 @@ namespace CyveVik
                         // so its other properties carry over.
                         result = selectedwall.WallType;
                     }
-                    global::Autodesk.Revit.DB.ElementType elementType = result.Duplicate(text);
+                    ElementType elementType = result.Duplicate(typeName);
                     WallType wallType = elementType as WallType;
-                    Guid.TryParse("8a714645-bbd0-40d2-adb1-376fbc530c4b", out var result2);
+                    Guid.TryParse("8a714645-bbd0-40d2-adb1-376fbc530c4b", out var productId);
                     // Presence of this one shared parameter is taken to mean the project
                     // parameters are already bound. Otherwise every binding is created before
                     // values are written.
-                    if (elementType.get_Parameter(result2) == null)
+                    if (elementType.get_Parameter(productId) == null)
                     {
                         AddParameters(apppath, uiApplication, paramlist);
                     }
@@ -86,27 +86,26 @@ namespace CyveVik
                                     break;
                                 case StorageType.Double:
                                     {
-                                        double num3 = 0.0;
+                                        double value = 0.0;
                                         if (new string[7] { "4b014338-15da-4e69-8a30-d7a9552a660f", "f8928802-cad8-4253-a305-04aaf9132a07", "230194dd-5840-4e71-b719-66b3ccec237c", "0e396cee-1887-4ffe-b5bc-988eadf210ce", "615a1211-d298-465a-bd32-4355979687ab", "31f4b3bd-9efb-4399-9920-92e48c335903", "0875e8ea-a79b-484e-a23f-288c8c7d62f2" }.Contains(param.ParameterId.ToString()))
                                         {
                                             // These parameters are always treated as millimetres,
                                             // whatever unit the parameter itself displays. For
                                             // example, "250" is stored as 250 / 304.8 = 0.820.
-                                            num3 = Convert.ToDouble(param.Value) / ImperialDutRatio(DisplayUnitType.DUT_MILLIMETERS);
+                                            value = Convert.ToDouble(param.Value) / ImperialDutRatio(DisplayUnitType.DUT_MILLIMETERS);
                                         }
                                         else if (new string[1] { "6a995efd-270f-42d4-b5ad-fb91b9c3a6dc" }.Contains(param.ParameterId.ToString()))
                                         {
-                                            num3 = Convert.ToDouble(param.Value) / ImperialDutRatio((DisplayUnitType)189);
+                                            value = Convert.ToDouble(param.Value) / ImperialDutRatio((DisplayUnitType)189);
                                         }
                                         else
                                         {
                                             // All other doubles use the parameter's own display
                                             // unit. A unit missing from ImperialDutRatio gives a
                                             // ratio of 1, so the value is stored as typed.
-                                            double num2 = ImperialDutRatio(parameter.DisplayUnitType);
-                                            num3 = Convert.ToDouble(param.Value) / num2;
+                                            value = Convert.ToDouble(param.Value) / ImperialDutRatio(parameter.DisplayUnitType);
                                         }
-                                        parameter.Set(num3);
+                                        parameter.Set(value);
                                         break;
                                     }
                                 case StorageType.Integer:
@@ -118,14 +117,14 @@ namespace CyveVik
                                 case StorageType.ElementId:
                                     {
                                         FilteredElementCollector filteredElementCollector = new FilteredElementCollector(document).OfClass(typeof(Material));
-                                        IEnumerable<Material> source = filteredElementCollector.ToElements().Cast<Material>();
+                                        IEnumerable<Material> materials = filteredElementCollector.ToElements().Cast<Material>();
                                         // Materials are matched by exact name. With no match, the
                                         // parameter keeps its value. A failing Set is ignored.
-                                        IEnumerable<Material> source2 = source.Where((Material materialElement) => materialElement.Name == param.Value);
+                                        IEnumerable<Material> matches = materials.Where((Material materialElement) => materialElement.Name == param.Value);
                                         Material material = null;
-                                        if (source2.Count() > 0)
+                                        if (matches.Count() > 0)
                                         {
-                                            material = source2.First();
+                                            material = matches.First();
                                             try
                                             {
                                                 parameter.Set(material.Id);
@@ -170,11 +169,11 @@ namespace CyveVik
         /// Copies the wall types named "Wall 1" from the template into the document. Nothing is
         /// copied when there is no match. The template is closed again.
         /// </summary>
-        private static void LoadWallType(Document Document, string path)
+        private static void LoadWallType(Document target, string path)
         {
             string elementName = "Wall 1";
-            Document document = Document.Application.OpenDocumentFile(path);
-            FilteredElementCollector filteredElementCollector = new FilteredElementCollector(document).OfClass(typeof(WallType));
+            Document template = target.Application.OpenDocumentFile(path);
+            FilteredElementCollector filteredElementCollector = new FilteredElementCollector(template).OfClass(typeof(WallType));
             List<ElementId> list = new List<ElementId>();
             foreach (Element item in filteredElementCollector)
             {
@@ -186,9 +185,9 @@ namespace CyveVik
             CopyPasteOptions options = new CopyPasteOptions();
             if (list.Count > 0)
             {
-                global::Autodesk.Revit.DB.ElementTransformUtils.CopyElements(document, list, Document, Transform.Identity, options);
+                ElementTransformUtils.CopyElements(template, list, target, Transform.Identity, options);
             }
-            document.Close(false);
+            template.Close(false);
         }
 
         /// <summary>
@@ -196,10 +195,10 @@ namespace CyveVik
         /// material. Returns the first copied id, or null when nothing matched. The template is closed
         /// again.
         /// </summary>
-        private static ElementId LoadMaterialType(Document Document, string path, string name)
+        private static ElementId LoadMaterialType(Document target, string path, string name)
         {
-            Document document = Document.Application.OpenDocumentFile(path);
-            FilteredElementCollector filteredElementCollector = new FilteredElementCollector(document).OfClass(typeof(Material));
+            Document template = target.Application.OpenDocumentFile(path);
+            FilteredElementCollector filteredElementCollector = new FilteredElementCollector(template).OfClass(typeof(Material));
             List<ElementId> list = new List<ElementId>();
             foreach (Element item in filteredElementCollector)
             {
@@ -212,17 +211,17 @@ namespace CyveVik
             ElementId copied = null;
             if (list.Count > 0)
             {
-                copied = global::Autodesk.Revit.DB.ElementTransformUtils.CopyElements(document, list, Document, Transform.Identity, options).First();
+                copied = ElementTransformUtils.CopyElements(template, list, target, Transform.Identity, options).First();
             }
-            document.Close(false);
+            template.Close(false);
             return copied;
         }
 
         private static WallType CheckForExistingWallType(string newWallTypeName, UIApplication uiApplication)
         {
-            IEnumerable<WallType> enumerable = from WallType in new FilteredElementCollector(uiApplication.ActiveUIDocument.Document).OfClass(typeof(WallType))
-                                               where WallType.Name.Equals(newWallTypeName)
-                                               select WallType as global::Autodesk.Revit.DB.WallType;
+            IEnumerable<WallType> enumerable = from element in new FilteredElementCollector(uiApplication.ActiveUIDocument.Document).OfClass(typeof(WallType))
+                                               where element.Name.Equals(newWallTypeName)
+                                               select element as WallType;
             if (enumerable.Count() == 0)
             {
                 return null;
@@ -251,27 +250,27 @@ namespace CyveVik
         /// </summary>
         private static void ModifyWallStructure(WallType wallType, UIApplication app, ArrayList paramlist, string insulationName, double insulationThickness, string path)
         {
-            global::Autodesk.Revit.DB.Document document = app.ActiveUIDocument.Document;
+            Document document = app.ActiveUIDocument.Document;
             CompoundStructure compoundStructure = wallType.GetCompoundStructure();
-            IList<CompoundStructureLayer> list = compoundStructure.GetLayers();
-            Guid.TryParse("4b014338-15da-4e69-8a30-d7a9552a660f", out var result);
-            double val = 100.0;
-            Guid.TryParse("0a1819c5-904b-4cf4-9c26-0ab4af442390", out var result2);
-            string text = "material landarex";
+            IList<CompoundStructureLayer> layers = compoundStructure.GetLayers();
+            Guid.TryParse("4b014338-15da-4e69-8a30-d7a9552a660f", out var thicknessId);
+            double thickness = 100.0;
+            Guid.TryParse("0a1819c5-904b-4cf4-9c26-0ab4af442390", out var materialParameterId);
+            string materialName = "material landarex";
             foreach (Param param in paramlist)
             {
-                if (param.ParameterId == result)
+                if (param.ParameterId == thicknessId)
                 {
-                    val = Convert.ToDouble(param.Value);
+                    thickness = Convert.ToDouble(param.Value);
                 }
-                if (param.ParameterId == result2)
+                if (param.ParameterId == materialParameterId)
                 {
-                    text = param.Value;
+                    materialName = param.Value;
                 }
             }
             // The existing layers are discarded, so nothing from the source type's structure
             // survives.
-            list.Clear();
+            layers.Clear();
             Element element = null;
             ElementId materialId = null;
             CompoundStructureLayer compoundStructureLayer = null;
@@ -289,21 +288,21 @@ namespace CyveVik
                 }
                 // Insulation thickness is in millimetres. For example, 100 mm gives 0.328.
                 compoundStructureLayer = new CompoundStructureLayer(insulationThickness / ImperialDutRatio(DisplayUnitType.DUT_MILLIMETERS), MaterialFunctionAssignment.Insulation, materialId);
-                list.Add(compoundStructureLayer);
+                layers.Add(compoundStructureLayer);
                 shellLayersOutside = 1;
             }
-            element = FindType(document, text, first: true, typeof(Material));
+            element = FindType(document, materialName, first: true, typeof(Material));
             if (element == null)
             {
-                materialId = LoadMaterialType(document, path, text);
+                materialId = LoadMaterialType(document, path, materialName);
             }
             else
             {
                 materialId = element.Id;
             }
-            compoundStructureLayer = new CompoundStructureLayer(val / ImperialDutRatio(DisplayUnitType.DUT_MILLIMETERS), MaterialFunctionAssignment.Structure, materialId);
-            list.Add(compoundStructureLayer);
-            compoundStructure.SetLayers(list);
+            compoundStructureLayer = new CompoundStructureLayer(thickness / ImperialDutRatio(DisplayUnitType.DUT_MILLIMETERS), MaterialFunctionAssignment.Structure, materialId);
+            layers.Add(compoundStructureLayer);
+            compoundStructure.SetLayers(layers);
             // Layers run from the exterior face, so one exterior shell layer marks the insulation
             // as outside the core. Zero is used when there is no insulation.
             compoundStructure.SetNumberOfShellLayers(ShellLayerType.Interior, 0);
@@ -317,9 +316,9 @@ namespace CyveVik
             wallType.SetCompoundStructure(compoundStructure);
         }
 
-        private static void AddParameters(string apppath, UIApplication uiApplication, ArrayList paramlist, params global::Autodesk.Revit.DB.Category[] additionalCategories)
+        private static void AddParameters(string apppath, UIApplication uiApplication, ArrayList paramlist, params Category[] additionalCategories)
         {
-            Autodesk.Revit.DB.Document document = uiApplication.ActiveUIDocument.Document;
+            Document document = uiApplication.ActiveUIDocument.Document;
             DefinitionFile definitionFile = document.Application.OpenSharedParameterFile();
             string fileName = Path.Combine(apppath, "SOLBETsharedparametersfile.txt");
             // Points the application at the add-in's shared parameter file whenever another file
@@ -329,23 +328,22 @@ namespace CyveVik
                 uiApplication.Application.SharedParametersFilename = fileName;
                 definitionFile = uiApplication.Application.OpenSharedParameterFile();
             }
-            CategorySet categorySet = uiApplication.Application.Create.NewCategorySet();
-            CategorySet categorySet2 = uiApplication.Application.Create.NewCategorySet();
-            Autodesk.Revit.DB.Category category = global::Autodesk.Revit.DB.Category.GetCategory(document, BuiltInCategory.OST_Walls);
-            Autodesk.Revit.DB.Category item = document.Settings.Categories[BuiltInCategory.OST_StructuralFraming];
-            categorySet.Insert(category);
-            categorySet.Insert(item);
-            categorySet2.Insert(category);
+            CategorySet wallsAndFraming = uiApplication.Application.Create.NewCategorySet();
+            CategorySet wallsOnly = uiApplication.Application.Create.NewCategorySet();
+            Category walls = Category.GetCategory(document, BuiltInCategory.OST_Walls);
+            Category framing = document.Settings.Categories[BuiltInCategory.OST_StructuralFraming];
+            wallsAndFraming.Insert(walls);
+            wallsAndFraming.Insert(framing);
+            wallsOnly.Insert(walls);
             foreach (DefinitionGroup group in definitionFile.Groups)
             {
-                foreach (Autodesk.Revit.DB.ExternalDefinition definition in group.Definitions)
+                foreach (ExternalDefinition definition in group.Definitions)
                 {
                     // SLBT_Beams_m2 is bound as an instance parameter on walls only. The continue
                     // means it is never bound again through paramlist.
                     if (definition.Name == "SLBT_Beams_m2")
                     {
-                        BuiltInParameterGroup builtInParameterGroup = BuiltInParameterGroup.INVALID;
-                        RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, categorySet2, builtInParameterGroup, inst: true);
+                        RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, wallsOnly, BuiltInParameterGroup.INVALID, inst: true);
                         continue;
                     }
                     foreach (Param param in paramlist)
@@ -355,16 +353,16 @@ namespace CyveVik
                         {
                             continue;
                         }
-                        int num = param.RevitGroupId;
+                        int groupNumber = param.RevitGroupId;
                         // A RevitGroupId above 900 selects the walls and framing category set. The
                         // 900 is removed to get the group number. For example, 903 binds to both
                         // sets in group 3, and 3 binds to walls only.
                         if (param.RevitGroupId > 900)
                         {
-                            num -= 900;
+                            groupNumber -= 900;
                         }
                         BuiltInParameterGroup parameterGroup = BuiltInParameterGroup.INVALID;
-                        switch (num)
+                        switch (groupNumber)
                         {
                             case 1:
                                 parameterGroup = (BuiltInParameterGroup)(-5000175);
@@ -428,18 +426,18 @@ namespace CyveVik
                         // bound per instance.
                         if (param.RevitGroupId > 900)
                         {
-                            RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, categorySet, parameterGroup, inst: false);
+                            RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, wallsAndFraming, parameterGroup, inst: false);
                         }
                         else
                         {
-                            RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, categorySet2, parameterGroup, inst: false);
+                            RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, wallsOnly, parameterGroup, inst: false);
                         }
                     }
                 }
             }
         }
 
-        private static void RawCreateProjectParameterFromExistingSharedParameter(UIApplication uiApplication, string name, CategorySet cats, Autodesk.Revit.DB.BuiltInParameterGroup group, bool inst)
+        private static void RawCreateProjectParameterFromExistingSharedParameter(UIApplication uiApplication, string name, CategorySet cats, BuiltInParameterGroup group, bool inst)
         {
             var definitionFile = uiApplication.Application.OpenSharedParameterFile();
             if (definitionFile == null)
@@ -448,14 +446,14 @@ namespace CyveVik
             }
             // The definition is looked up by name in every group, and the first match wins. An
             // unknown name throws.
-            var def = definitionFile.Groups.Cast<DefinitionGroup>().SelectMany(dg => dg.Definitions.Cast<Autodesk.Revit.DB.ExternalDefinition>(), (dg, d) => new { dg, d })
+            var definitions = definitionFile.Groups.Cast<DefinitionGroup>().SelectMany(dg => dg.Definitions.Cast<ExternalDefinition>(), (dg, d) => new { dg, d })
                 .Where(b => b.d.Name.Equals(name)).Select(b => b.d);
-            if (def == null || def.Count() < 1)
+            if (definitions == null || definitions.Count() < 1)
             {
                 throw new Exception("Invalid Name Input!");
             }
-            var definition = def.First();
-            Autodesk.Revit.DB.Binding binding = null;
+            var definition = definitions.First();
+            Binding binding = null;
             if (inst)
             {
                 binding = uiApplication.Application.Create.NewInstanceBinding(cats);
@@ -464,21 +462,20 @@ namespace CyveVik
             {
                 binding = uiApplication.Application.Create.NewTypeBinding(cats);
             }
-            var binding_map = uiApplication.ActiveUIDocument.Document.ParameterBindings;
+            var bindingMap = uiApplication.ActiveUIDocument.Document.ParameterBindings;
             // The return value of Insert is not checked, so a definition that is already bound
             // leaves the existing binding unchanged.
-            var res = binding_map.Insert(definition,
-                                         binding, group);
+            bindingMap.Insert(definition,
+                              binding, group);
         }
 
         public static bool LoadMaterial(ExternalCommandData commandDat, string materialName, string apppath)
         {
-            global::Autodesk.Revit.DB.Document document = commandDat.Application.ActiveUIDocument.Document;
+            Document document = commandDat.Application.ActiveUIDocument.Document;
             bool result = false;
-            Transaction transaction = null;
             try
             {
-                using (transaction = new Transaction(document))
+                using (Transaction transaction = new Transaction(document))
                 {
                     transaction.Start("AddMaterial");
                     // Returns true only when the material was absent and was actually copied. An
@@ -499,16 +496,14 @@ namespace CyveVik
 
         public static IEnumerable<HoleType> GetWallHoles(ExternalCommandData commandDat, string apppath, List<Subgroup> beams, Wall wall = null)
         {
-            global::Autodesk.Revit.DB.Document document = commandDat.Application.ActiveUIDocument.Document;
-            UIApplication uiApplication = commandDat.Application;
+            Document document = commandDat.Application.ActiveUIDocument.Document;
             if (wall == null)
             {
                 // With no wall passed, the first selected wall is used. First throws when the
                 // selection has no wall.
-                IList<Wall> source = commandDat.Application.ActiveUIDocument.Selection.GetElementIds().Select(new Func<ElementId, Element>((ElementId x) => document.GetElement(x))).OfType<Wall>().ToList();
-                wall = source.First();
+                IList<Wall> selectedWalls = commandDat.Application.ActiveUIDocument.Selection.GetElementIds().Select(x => document.GetElement(x)).OfType<Wall>().ToList();
+                wall = selectedWalls.First();
             }
-            IList<Element> list = new List<Element>();
             FilteredElementCollector filteredElementCollector = new FilteredElementCollector(wall.Document);
             List<BuiltInCategory> categoryList = new List<BuiltInCategory>
             {
@@ -516,22 +511,21 @@ namespace CyveVik
                 BuiltInCategory.OST_Windows
             };
             ElementMulticategoryFilter elementMulticategoryFilter = new ElementMulticategoryFilter(categoryList);
-            filteredElementCollector.WherePasses((ElementFilter)elementMulticategoryFilter);
-            list = filteredElementCollector.ToElements();
+            filteredElementCollector.WherePasses(elementMulticategoryFilter);
             // Only doors and windows hosted by this wall are kept.
-            IEnumerable<FamilyInstance> source2 = from x in filteredElementCollector.OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
-                                                  where x.Host != null && x.Host.Id.Equals(wall.Id)
-                                                  select x;
+            IEnumerable<FamilyInstance> familyInstances = from x in filteredElementCollector.OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>()
+                                                          where x.Host != null && x.Host.Id.Equals(wall.Id)
+                                                          select x;
             // Rectangular openings are included. Shadows and embedded walls are excluded.
-            IEnumerable<global::Autodesk.Revit.DB.Opening> source3 = from x in wall.FindInserts(addRectOpenings: true, includeShadows: false, includeEmbeddedWalls: false, includeSharedEmbeddedInserts: false).Select(new Func<ElementId, Element>((ElementId x) => wall.Document.GetElement(x)))
-                                                                     where x is global::Autodesk.Revit.DB.Opening
-                                                                     select x as global::Autodesk.Revit.DB.Opening;
-            List<HoleInstance> list2 = new List<HoleInstance>();
-            list2.AddRange(from x in source2
+            IEnumerable<Opening> openings = from x in wall.FindInserts(addRectOpenings: true, includeShadows: false, includeEmbeddedWalls: false, includeSharedEmbeddedInserts: false).Select(x => wall.Document.GetElement(x))
+                                            where x is Opening
+                                            select x as Opening;
+            List<HoleInstance> holes = new List<HoleInstance>();
+            holes.AddRange(from x in familyInstances
                            select holeFactory.Create(x));
-            list2.AddRange(from x in source3
+            holes.AddRange(from x in openings
                            select holeFactory.Create(x));
-            return BeamClass.BeamsToHoles(list2, beams, wall);
+            return BeamClass.BeamsToHoles(holes, beams, wall);
         }
 
         public static void SelectHole(ExternalCommandData commandDat, HoleType hole)
@@ -576,15 +570,15 @@ namespace CyveVik
                 double replacedArea = 0.0;
                 if (hole.CurrentBeams.Count > 0)
                 {
-                    IList<ElementId> list = hole.CurrentBeams.Where((ElementId x) => doc.Document.GetElement(x) is FamilyInstance).ToList();
-                    if (list != null && list.Count > 0)
+                    IList<ElementId> placed = hole.CurrentBeams.Where(x => doc.Document.GetElement(x) is FamilyInstance).ToList();
+                    if (placed != null && placed.Count > 0)
                     {
                         // The replaced set's area, as it was added below from its lintel type, named
                         // in the lintel's SLBT_BeamType, is taken off the wall's SLBT_Beams_m2 again.
-                        string replacedName = new Params(doc.Document.GetElement(list[0]), "SLBT_BeamType").AsString();
+                        string replacedName = new Params(doc.Document.GetElement(placed[0]), "SLBT_BeamType").AsString();
                         BeamType replaced = hole.PossibleBeams.SelectMany(s => s.beams).FirstOrDefault(b => b.Name == replacedName);
-                        replacedArea = replaced == null ? 0.0 : (double)replaced.Height * (double)replaced.Length / 10000.0;
-                        doc.Document.Delete(list);
+                        replacedArea = replaced == null ? 0.0 : replaced.Height * replaced.Length / 10000.0;
+                        doc.Document.Delete(placed);
                     }
                     hole.CurrentBeams.Clear();
                     BeamClass.ClearbeamIdsForOpening(hole.HoleInstance);
@@ -592,7 +586,7 @@ namespace CyveVik
                 AddbeamParameters addbeamParameters = new AddbeamParameters();
                 // The beam angle is the angle from the Y axis to the wall orientation, measured
                 // about Z. The beam family is therefore assumed to face Y before rotation.
-                addbeamParameters.Angle = global::Autodesk.Revit.DB.XYZ.BasisY.AngleOnPlaneTo(wall.Orientation, global::Autodesk.Revit.DB.XYZ.BasisZ);
+                addbeamParameters.Angle = XYZ.BasisY.AngleOnPlaneTo(wall.Orientation, XYZ.BasisZ);
                 addbeamParameters.CoreCenter = wall.GetWallLine(Extensions.WallPosition.CoreCenter);
                 addbeamParameters.hole = hole;
                 addbeamParameters.Wall = wall;
@@ -606,42 +600,41 @@ namespace CyveVik
                     addbeamParameters.beamNumber = i;
                     Insertbeam(transaction, commandDat, addbeamParameters, apppath, rfapath);
                 }
-                Parameter parameter = null;
-                Guid.TryParse("aba12b2d-6f76-4663-abf3-8abefa745f51", out var result);
-                parameter = wall.get_Parameter(result);
+                Guid.TryParse("aba12b2d-6f76-4663-abf3-8abefa745f51", out var beamsAreaId);
+                Parameter parameter = wall.get_Parameter(beamsAreaId);
                 if (parameter != null)
                 {
-                    double num = Convert.ToDouble(parameter.AsString());
-                    num += (double)addbeamParameters.Currentbeam.Height * (double)addbeamParameters.Currentbeam.Length / 10000.0 - replacedArea;
-                    parameter.Set(num.ToString());
+                    double area = Convert.ToDouble(parameter.AsString());
+                    area += addbeamParameters.Currentbeam.Height * addbeamParameters.Currentbeam.Length / 10000.0 - replacedArea;
+                    parameter.Set(area.ToString());
                 }
                 transaction.Commit();
             }
         }
 
-        private static global::Autodesk.Revit.DB.XYZ GetDemolishedDim(Transaction tx, FamilyInstance fi)
+        private static XYZ GetDemolishedDim(Transaction tx, FamilyInstance fi)
         {
-            global::Autodesk.Revit.DB.Document document = ((Element)fi).Document;
-            global::Autodesk.Revit.DB.Solid solid = null;
-            if (((Element)fi).HasPhases() && ((Element)fi).ArePhasesModifiable())
+            Document document = fi.Document;
+            Solid solid = null;
+            if (fi.HasPhases() && fi.ArePhasesModifiable())
             {
                 // This is a throwaway edit. The insert is marked demolished in the phase it was
                 // created, and the model is regenerated so the dependent wall geometry rebuilds
                 // without the opening. The first solid of the first dependent wall is cloned, and
                 // then everything is rolled back, so the model is left unchanged.
                 tx.Start("temp");
-                ((Element)fi).DemolishedPhaseId = ((Element)fi).CreatedPhaseId;
+                fi.DemolishedPhaseId = fi.CreatedPhaseId;
                 document.Regenerate();
-                IList<ElementId> list = ((Element)fi).GetDependentElements(null);
-                foreach (ElementId item in list)
+                IList<ElementId> dependents = fi.GetDependentElements(null);
+                foreach (ElementId id in dependents)
                 {
-                    Element element = document.GetElement(item);
+                    Element element = document.GetElement(id);
                     if (element is Wall)
                     {
-                        global::Autodesk.Revit.DB.GeometryElement geometryElement = element.get_Geometry(new global::Autodesk.Revit.DB.Options());
+                        GeometryElement geometryElement = element.get_Geometry(new Options());
                         // The solid is cloned so it can still be used after the RollBack below
                         // discards the regenerated state it came from.
-                        solid = global::Autodesk.Revit.DB.SolidUtils.Clone(geometryElement.First() as global::Autodesk.Revit.DB.Solid);
+                        solid = SolidUtils.Clone(geometryElement.First() as Solid);
                         break;
                     }
                 }
@@ -649,7 +642,7 @@ namespace CyveVik
             }
             // The solid is moved into the instance's own coordinate system, so the bounding box
             // extents run along the insert's axes instead of the project axes.
-            global::Autodesk.Revit.DB.Solid geom = global::Autodesk.Revit.DB.SolidUtils.CreateTransformed(solid, fi.GetTotalTransform().Inverse);
+            Solid geom = SolidUtils.CreateTransformed(solid, fi.GetTotalTransform().Inverse);
             BoundingBoxXYZ boundingBox = geom.GetBoundingBox();
             return boundingBox.Max - boundingBox.Min;
         }
@@ -661,26 +654,26 @@ namespace CyveVik
             // transaction is restarted further down, so each beam ends up committed on its own and
             // the caller's final Commit closes only the last restart.
             tx.Commit();
-            global::Autodesk.Revit.DB.XYZ xyz = parameters.hole.HoleInstance.Dimensions();
+            XYZ holeSize = parameters.hole.HoleInstance.Dimensions();
             // A zero height from Dimensions() is replaced by the height measured through the
             // temporary demolition. Width is replaced too only when it is also zero; depth (Y) is
             // always kept.
-            if (xyz.Z == 0.0)
+            if (holeSize.Z == 0.0)
             {
-                global::Autodesk.Revit.DB.XYZ demolishedDim = GetDemolishedDim(tx, parameters.hole.HoleInstance.Element as FamilyInstance);
-                if (xyz.X == 0.0)
+                XYZ demolishedDim = GetDemolishedDim(tx, parameters.hole.HoleInstance.Element as FamilyInstance);
+                if (holeSize.X == 0.0)
                 {
-                    xyz = new global::Autodesk.Revit.DB.XYZ(demolishedDim.X, xyz.Y, demolishedDim.Z);
+                    holeSize = new XYZ(demolishedDim.X, holeSize.Y, demolishedDim.Z);
                 }
                 else
                 {
-                    xyz = new global::Autodesk.Revit.DB.XYZ(xyz.X, xyz.Y, demolishedDim.Z);
+                    holeSize = new XYZ(holeSize.X, holeSize.Y, demolishedDim.Z);
                 }
             }
             tx.Start();
             FamilyInstance fi = Find(commandDat, parameters.Wall, parameters.Currentbeam, apppath, rfapath);
-            global::Autodesk.Revit.DB.XYZ locationPoint = parameters.hole.HoleInstance.LocationPoint;
-            global::Autodesk.Revit.DB.XYZ xyz2 = parameters.CoreCenter.ProjectPoint(locationPoint);
+            XYZ locationPoint = parameters.hole.HoleInstance.LocationPoint;
+            XYZ corePoint = parameters.CoreCenter.ProjectPoint(locationPoint);
             Parameter parameter = fi.get_Parameter((BuiltInParameter)(-1152364));
             if (parameter != null)
             {
@@ -691,19 +684,17 @@ namespace CyveVik
             {
                 parameter.Set(0);
             }
-            global::Autodesk.Revit.DB.XYZ dimensions = parameters.Currentbeam.GetDimensions();
             // The base is the hole location projected onto the core centre line, then raised by
             // the hole height, so beams sit on top of the opening.
-            global::Autodesk.Revit.DB.XYZ basePosition = new global::Autodesk.Revit.DB.XYZ(xyz2.X, xyz2.Y, xyz2.Z + xyz.Z);
-            bool flag = SetPositionAndRotation(fi, basePosition, parameters.Angle, parameters.beamNumber, parameters.hole);
-            if (!flag)
+            XYZ basePosition = new XYZ(corePoint.X, corePoint.Y, corePoint.Z + holeSize.Z);
+            if (!SetPositionAndRotation(fi, basePosition, parameters.Angle, parameters.beamNumber, parameters.hole))
             {
-                Params @params = new Params(fi, (BuiltInParameter)(-1150144));
-                if (!@params.HasValue)
+                Params elevation = new Params(fi, (BuiltInParameter)(-1150144));
+                if (!elevation.HasValue)
                 {
-                    @params = new Params(fi, (BuiltInParameter)(-1001364));
+                    elevation = new Params(fi, (BuiltInParameter)(-1001364));
                 }
-                @params.Set(basePosition.Z);
+                elevation.Set(basePosition.Z);
             }
             SetSLBT_BeamTypeParam(parameters.hole.HoleInstance, fi.Id, parameters.Currentbeam);
         }
@@ -712,110 +703,109 @@ namespace CyveVik
         {
             if (holeInstance is FamilyInstanceHole)
             {
-                Params @params = new Params(holeInstance, "SLBT_BeamType");
-                StringBuilder stringBuilder = new StringBuilder(@params.AsString());
+                Params instanceParam = new Params(holeInstance, "SLBT_BeamType");
+                StringBuilder instanceText = new StringBuilder(instanceParam.AsString());
                 // For door and window holes, ';' separates each "beamName-elementId" pair appended
                 // to the instance's SLBT_BeamType.
-                if (stringBuilder.Length > 0)
+                if (instanceText.Length > 0)
                 {
-                    stringBuilder.Append(";");
+                    instanceText.Append(";");
                 }
-                stringBuilder.Append(currentbeam.Name);
-                stringBuilder.Append("-");
-                stringBuilder.Append(elementId.IntegerValue);
-                @params.Set(stringBuilder.ToString());
-                Params params2 = new Params(holeInstance.Host, "SLBT_BeamType");
-                StringBuilder stringBuilder2 = new StringBuilder(params2.AsString());
-                if (stringBuilder2.Length > 0)
+                instanceText.Append(currentbeam.Name);
+                instanceText.Append("-");
+                instanceText.Append(elementId.IntegerValue);
+                instanceParam.Set(instanceText.ToString());
+                Params hostParam = new Params(holeInstance.Host, "SLBT_BeamType");
+                StringBuilder hostText = new StringBuilder(hostParam.AsString());
+                if (hostText.Length > 0)
                 {
-                    stringBuilder2.Append(";");
+                    hostText.Append(";");
                 }
-                params2.Set(stringBuilder2.ToString());
-                stringBuilder2.Append(currentbeam.Name);
-                stringBuilder2.Append("-");
-                stringBuilder2.Append(elementId.IntegerValue);
-                params2.Set(stringBuilder2.ToString());
+                hostParam.Set(hostText.ToString());
+                hostText.Append(currentbeam.Name);
+                hostText.Append("-");
+                hostText.Append(elementId.IntegerValue);
+                hostParam.Set(hostText.ToString());
             }
             else if (holeInstance is RectangularOpeninghole || holeInstance is WallProfileEditHole)
             {
-                Params params3 = new Params(holeInstance.Host, "SLBT_BeamType");
-                string text = (holeInstance.Id.ToString());
+                Params hostParam = new Params(holeInstance.Host, "SLBT_BeamType");
+                string holeId = holeInstance.Id.ToString();
                 // The host stores one entry per opening, separated by '^'. Each entry is
                 // "holeId;name-id;name-id…". For example, "1203;U36-55^1310;L24-61". The entry is
                 // found by its hole id and the ';' after it, so hole 12 does not take hole 1203's.
-                List<string> list = (params3.AsString() ?? "").Split('^').ToList();
-                string text2 = list.SingleOrDefault((string x) => x.StartsWith(text + ";"));
-                var    stringBuilder3 = new StringBuilder(text2);
+                List<string> list = (hostParam.AsString() ?? "").Split('^').ToList();
+                string entry = list.SingleOrDefault((string x) => x.StartsWith(holeId + ";"));
+                var entryText = new StringBuilder(entry);
                 var index = -1;
-                if (!string.IsNullOrEmpty(text2))
+                if (!string.IsNullOrEmpty(entry))
                 {
-                    index = list.IndexOf(text2);
+                    index = list.IndexOf(entry);
                 }
                 else
                 {
                     // A new entry starts with the hole id. An existing entry keeps its text and
                     // just gets another ";name-id" appended.
-                    stringBuilder3.Append(text);
+                    entryText.Append(holeId);
                 }
-                stringBuilder3.Append(";");
-                stringBuilder3.Append(currentbeam.Name);
-                stringBuilder3.Append("-");
-                stringBuilder3.Append(elementId.IntegerValue);
+                entryText.Append(";");
+                entryText.Append(currentbeam.Name);
+                entryText.Append("-");
+                entryText.Append(elementId.IntegerValue);
                 if (index == -1)
                 {
-                    list.Add(stringBuilder3.ToString());
+                    list.Add(entryText.ToString());
                 }
                 else
                 {
-                    list[index] = stringBuilder3.ToString();
+                    list[index] = entryText.ToString();
                 }
-                params3.Set(string.Join("^", list));
+                hostParam.Set(string.Join("^", list));
             }
         }
 
-        private static global::Autodesk.Revit.DB.XYZ ProjectPoint(this global::Autodesk.Revit.DB.Line to, global::Autodesk.Revit.DB.XYZ from, bool changeZ = false)
+        private static XYZ ProjectPoint(this Line to, XYZ from, bool changeZ = false)
         {
-            IntersectionResult intersectionResult = null;
             // Without changeZ, the point is first dropped to the line's own height so only the
             // plan position is projected. Its original Z is then put back on the result.
-            intersectionResult = !changeZ ? to.Project(new global::Autodesk.Revit.DB.XYZ(from.X, from.Y, to.Origin.Z)) : to.Project(from);
-            double pe_Normalized = to.ComputeNormalizedParameter(intersectionResult.Parameter);
+            IntersectionResult intersectionResult = !changeZ ? to.Project(new XYZ(from.X, from.Y, to.Origin.Z)) : to.Project(from);
+            double normalized = to.ComputeNormalizedParameter(intersectionResult.Parameter);
             // The parameter is normalised and evaluated with end points included. A point beyond
             // the ends therefore lands on the nearest end.
-            global::Autodesk.Revit.DB.XYZ xYZ = to.Evaluate(pe_Normalized, endPointsIncluded: true);
+            XYZ point = to.Evaluate(normalized, endPointsIncluded: true);
             if (!changeZ)
             {
-                return new global::Autodesk.Revit.DB.XYZ(xYZ.X, xYZ.Y, from.Z);
+                return new XYZ(point.X, point.Y, from.Z);
             }
-            return xYZ;
+            return point;
         }
 
         private static FamilyInstance Find(ExternalCommandData commandDat, Wall wall, BeamType type, string apppath, string rfapath, FamilySymbol foundBefore = null, bool duplicate = true)
         {
             FamilySymbol familySymbol;
-            global::Autodesk.Revit.DB.XYZ origin = global::Autodesk.Revit.DB.XYZ.Zero;
-            string text = type.Name;
+            XYZ origin = XYZ.Zero;
+            string symbolName = type.Name;
             // U36 and U42 switch to their "w" variant when the host wall's function is Interior.
             // For example, "U36" becomes "U36w".
-            if (text == "U36" || text == "U42")
+            if (symbolName == "U36" || symbolName == "U42")
             {
                 if (wall.WallType.Function == WallFunction.Interior)
                 {
-                    text += "w";
+                    symbolName += "w";
                 }
             }
             if (foundBefore == null)
             {
-                familySymbol = FindSymbol(rfapath, commandDat.Application.ActiveUIDocument.Document, text, BuiltInCategory.OST_StructuralFraming, typeof(FamilySymbol));
+                familySymbol = FindSymbol(rfapath, commandDat.Application.ActiveUIDocument.Document, symbolName, BuiltInCategory.OST_StructuralFraming, typeof(FamilySymbol));
                 if (familySymbol == null)
                 {
-                    throw new FileNotFoundException("Family file not found: " + Path.Combine(rfapath, text + ".rfa"));
+                    throw new FileNotFoundException("Family file not found: " + Path.Combine(rfapath, symbolName + ".rfa"));
                 }
                 // If the symbol found or loaded has a different name from the one asked for, it is
                 // duplicated under the requested name, so later lookups by name hit it directly.
-                if (duplicate && !(familySymbol == null) && !((Element)familySymbol).Name.Equals(text))
+                if (duplicate && familySymbol != null && !familySymbol.Name.Equals(symbolName))
                 {
-                    familySymbol = familySymbol.Duplicate(text) as FamilySymbol;
+                    familySymbol = familySymbol.Duplicate(symbolName) as FamilySymbol;
                 }
             }
             else
@@ -825,11 +815,11 @@ namespace CyveVik
             FamilyInstance familyInstance;
             if (familySymbol.Family.FamilyPlacementType == FamilyPlacementType.CurveBased)
             {
-                global::Autodesk.Revit.DB.XYZ dimensions = type.GetDimensions();
+                XYZ dimensions = type.GetDimensions();
                 // A curve-based beam is first placed along X, centred on the origin, with length
                 // equal to the beam's X dimension. SetPositionAndRotation later moves and turns
                 // it.
-                Curve curve = global::Autodesk.Revit.DB.Line.CreateBound(new global::Autodesk.Revit.DB.XYZ((0.0 - dimensions.X) / 2.0, 0.0, 0.0), new global::Autodesk.Revit.DB.XYZ(dimensions.X / 2.0, 0.0, 0.0));
+                Curve curve = Line.CreateBound(new XYZ(-dimensions.X / 2.0, 0.0, 0.0), new XYZ(dimensions.X / 2.0, 0.0, 0.0));
                 if (!familySymbol.IsActive)
                 {
                     familySymbol.Activate();
@@ -838,8 +828,8 @@ namespace CyveVik
             }
             else if (familySymbol.Family.FamilyPlacementType == FamilyPlacementType.CurveDrivenStructural)
             {
-                global::Autodesk.Revit.DB.XYZ dimensions = type.GetDimensions();
-                Curve curve = global::Autodesk.Revit.DB.Line.CreateBound(new global::Autodesk.Revit.DB.XYZ((0.0 - dimensions.X) / 2.0, 0.0, 0.0), new global::Autodesk.Revit.DB.XYZ(dimensions.X / 2.0, 0.0, 0.0));
+                XYZ dimensions = type.GetDimensions();
+                Curve curve = Line.CreateBound(new XYZ(-dimensions.X / 2.0, 0.0, 0.0), new XYZ(dimensions.X / 2.0, 0.0, 0.0));
                 Level level = commandDat.Application.ActiveUIDocument.Document.GetElement(wall.LevelId) as Level;
                 if (!familySymbol.IsActive)
                 {
@@ -858,20 +848,19 @@ namespace CyveVik
             }
             // Presence of this one shared parameter is taken to mean all beam parameters are
             // already bound. Only when it is absent are the bindings created.
-            Guid.TryParse("0e396cee-1887-4ffe-b5bc-988eadf210ce", out var result);
-            if (((Element)familyInstance).get_Parameter(result) == null)
+            Guid.TryParse("0e396cee-1887-4ffe-b5bc-988eadf210ce", out var parameterId);
+            if (familyInstance.get_Parameter(parameterId) == null)
             {
                 AddBeamParameters(apppath, commandDat.Application, familyInstance, type.Parameters);
             }
-            Parameter parameter = null;
-            Guid.TryParse("8fb98576-1749-4e89-8e7f-893d45fa155f", out result);
-            parameter = ((Element)familyInstance).get_Parameter(result);
+            Guid.TryParse("8fb98576-1749-4e89-8e7f-893d45fa155f", out parameterId);
+            Parameter parameter = familyInstance.get_Parameter(parameterId);
             if (parameter != null)
             {
                 parameter.Set(type.Name);
             }
-            Guid.TryParse("230194dd-5840-4e71-b719-66b3ccec237c", out result);
-            parameter = ((Element)familyInstance).get_Parameter(result);
+            Guid.TryParse("230194dd-5840-4e71-b719-66b3ccec237c", out parameterId);
+            parameter = familyInstance.get_Parameter(parameterId);
             // Type values are written only while this parameter is still zero, so a symbol that
             // already has values is not overwritten on every placement. Read-only parameters are
             // skipped.
@@ -879,40 +868,39 @@ namespace CyveVik
             {
                 foreach (Param param in type.Parameters)
                 {
-                    Parameter parameter2 = ((Element)familyInstance.Symbol).get_Parameter(param.ParameterId);
-                    if (parameter2 != null && !((APIObject)parameter2).IsReadOnly)
+                    Parameter symbolParameter = familyInstance.Symbol.get_Parameter(param.ParameterId);
+                    if (symbolParameter != null && !symbolParameter.IsReadOnly)
                     {
                         double num;
-                        switch (parameter2.StorageType)
+                        switch (symbolParameter.StorageType)
                         {
                             case StorageType.String:
-                                parameter2.Set(param.Value);
+                                symbolParameter.Set(param.Value);
                                 break;
                             case StorageType.Double:
                                 {
-                                    double num3 = 0.0;
+                                    double value = 0.0;
                                     if (new string[7] { "4b014338-15da-4e69-8a30-d7a9552a660f", "f8928802-cad8-4253-a305-04aaf9132a07", "230194dd-5840-4e71-b719-66b3ccec237c", "0e396cee-1887-4ffe-b5bc-988eadf210ce", "615a1211-d298-465a-bd32-4355979687ab", "31f4b3bd-9efb-4399-9920-92e48c335903", "0875e8ea-a79b-484e-a23f-288c8c7d62f2" }.Contains(param.ParameterId.ToString()))
                                     {
-                                        num3 = Convert.ToDouble(param.Value) / ImperialDutRatio(DisplayUnitType.DUT_MILLIMETERS);
+                                        value = Convert.ToDouble(param.Value) / ImperialDutRatio(DisplayUnitType.DUT_MILLIMETERS);
                                     }
                                     else if (new string[1] { "6a995efd-270f-42d4-b5ad-fb91b9c3a6dc" }.Contains(param.ParameterId.ToString()))
                                     {
-                                        num3 = Convert.ToDouble(param.Value) / ImperialDutRatio((DisplayUnitType)189);
+                                        value = Convert.ToDouble(param.Value) / ImperialDutRatio((DisplayUnitType)189);
                                     }
                                     else
                                     {
-                                        double num2 = ImperialDutRatio(parameter2.DisplayUnitType);
-                                        num3 = Convert.ToDouble(param.Value) / num2;
+                                        value = Convert.ToDouble(param.Value) / ImperialDutRatio(symbolParameter.DisplayUnitType);
                                     }
-                                    parameter2.Set(num3);
+                                    symbolParameter.Set(value);
                                     break;
                                 }
                             case StorageType.Integer:
                                 num = Convert.ToInt32(param.Value);
-                                parameter2.Set(num);
+                                symbolParameter.Set(num);
                                 break;
                             default:
-                                parameter2.Set(param.Value);
+                                symbolParameter.Set(param.Value);
                                 break;
                         }
                     }
@@ -923,7 +911,7 @@ namespace CyveVik
 
         public static void AddBeamParameters(string apppath, UIApplication uiApplication, FamilyInstance fi, List<Param> paramlist)
         {
-            global::Autodesk.Revit.DB.Document document = uiApplication.ActiveUIDocument.Document;
+            Document document = uiApplication.ActiveUIDocument.Document;
             DefinitionFile definitionFile = document.Application.OpenSharedParameterFile();
             string fileName = Path.Combine(apppath, "SOLBETsharedparametersfile.txt");
             if (definitionFile == null || uiApplication.Application.SharedParametersFilename != fileName)
@@ -931,39 +919,36 @@ namespace CyveVik
                 uiApplication.Application.SharedParametersFilename = fileName;
                 definitionFile = uiApplication.Application.OpenSharedParameterFile();
             }
-            CategorySet categorySet = uiApplication.Application.Create.NewCategorySet();
-            CategorySet categorySet2 = uiApplication.Application.Create.NewCategorySet();
-            CategorySet categorySet3 = uiApplication.Application.Create.NewCategorySet();
-            CategorySet categorySet4 = uiApplication.Application.Create.NewCategorySet();
-            Autodesk.Revit.DB.Category item = document.Settings.Categories[BuiltInCategory.OST_StructuralFraming];
-            Autodesk.Revit.DB.Category category = global::Autodesk.Revit.DB.Category.GetCategory(document, BuiltInCategory.OST_Walls);
-            Autodesk.Revit.DB.Category item2 = document.Settings.Categories[BuiltInCategory.OST_Doors];
-            Autodesk.Revit.DB.Category item3 = document.Settings.Categories[BuiltInCategory.OST_Windows];
-            categorySet3.Insert(item);
-            categorySet2.Insert(item);
-            categorySet2.Insert(category);
-            categorySet.Insert(item);
-            categorySet.Insert(category);
-            categorySet.Insert(item2);
-            categorySet.Insert(item3);
-            categorySet4.Insert(category);
-            _ = uiApplication.Application.Create.NewCategorySet();
+            CategorySet framingWallsDoorsWindows = uiApplication.Application.Create.NewCategorySet();
+            CategorySet framingAndWalls = uiApplication.Application.Create.NewCategorySet();
+            CategorySet framingOnly = uiApplication.Application.Create.NewCategorySet();
+            CategorySet wallsOnly = uiApplication.Application.Create.NewCategorySet();
+            Category framing = document.Settings.Categories[BuiltInCategory.OST_StructuralFraming];
+            Category walls = Category.GetCategory(document, BuiltInCategory.OST_Walls);
+            Category doors = document.Settings.Categories[BuiltInCategory.OST_Doors];
+            Category windows = document.Settings.Categories[BuiltInCategory.OST_Windows];
+            framingOnly.Insert(framing);
+            framingAndWalls.Insert(framing);
+            framingAndWalls.Insert(walls);
+            framingWallsDoorsWindows.Insert(framing);
+            framingWallsDoorsWindows.Insert(walls);
+            framingWallsDoorsWindows.Insert(doors);
+            framingWallsDoorsWindows.Insert(windows);
+            wallsOnly.Insert(walls);
             foreach (DefinitionGroup group in definitionFile.Groups)
             {
-                foreach (Autodesk.Revit.DB.ExternalDefinition definition in group.Definitions)
+                foreach (ExternalDefinition definition in group.Definitions)
                 {
                     // SLBT_BeamType is bound per instance to framing, walls, doors and windows, so
                     // both the hole and its host can record beams. There is no continue, so it can
                     // also be bound through paramlist below.
                     if (definition.Name == "SLBT_BeamType")
                     {
-                        BuiltInParameterGroup builtInParameterGroup = BuiltInParameterGroup.INVALID;
-                        RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, categorySet, builtInParameterGroup, inst: true);
+                        RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, framingWallsDoorsWindows, BuiltInParameterGroup.INVALID, inst: true);
                     }
                     if (definition.Name == "SLBT_Beams_m2")
                     {
-                        BuiltInParameterGroup builtInParameterGroup2 = BuiltInParameterGroup.INVALID;
-                        RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, categorySet4, builtInParameterGroup2, inst: true);
+                        RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, wallsOnly, BuiltInParameterGroup.INVALID, inst: true);
                         continue;
                     }
                     foreach (Param param in paramlist)
@@ -972,13 +957,13 @@ namespace CyveVik
                         {
                             continue;
                         }
-                        int num = param.RevitGroupId;
+                        int groupNumber = param.RevitGroupId;
                         if (param.RevitGroupId > 900)
                         {
-                            num -= 900;
+                            groupNumber -= 900;
                         }
                         BuiltInParameterGroup parameterGroup = BuiltInParameterGroup.INVALID;
-                        switch (num)
+                        switch (groupNumber)
                         {
                             case 1:
                                 parameterGroup = (BuiltInParameterGroup)(-5000175);
@@ -1042,95 +1027,95 @@ namespace CyveVik
                         // binds to framing only.
                         if (param.RevitGroupId > 900)
                         {
-                            RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, categorySet2, parameterGroup, inst: false);
+                            RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, framingAndWalls, parameterGroup, inst: false);
                         }
                         else
                         {
-                            RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, categorySet3, parameterGroup, inst: false);
+                            RawCreateProjectParameterFromExistingSharedParameter(uiApplication, definition.Name, framingOnly, parameterGroup, inst: false);
                         }
                     }
                 }
             }
         }
 
-        private static bool SetPositionAndRotation(FamilyInstance fi, global::Autodesk.Revit.DB.XYZ basePosition, double rotationAngle, int currentbeamIdx, HoleType hole = null, global::Autodesk.Revit.DB.XYZ additionalTranslation = null, BeamType beam = null)
+        private static bool SetPositionAndRotation(FamilyInstance fi, XYZ basePosition, double rotationAngle, int currentbeamIdx, HoleType hole = null, XYZ additionalTranslation = null, BeamType beam = null)
         {
             BeamTypeSet selectedBeams = hole.SelectedBeams;
             if (additionalTranslation == null)
             {
-                additionalTranslation = global::Autodesk.Revit.DB.XYZ.Zero;
+                additionalTranslation = XYZ.Zero;
             }
-            double num = 0.0;
-            int num2 = 1;
+            double offset = 0.0;
+            int beamCount = 1;
             BeamType beamType = null;
             if (selectedBeams != null)
             {
                 beamType = selectedBeams.beams[currentbeamIdx];
-                num2 = selectedBeams.beams.ToList().Count;
+                beamCount = selectedBeams.beams.Count;
             }
             else
             {
                 beamType = beam;
             }
-            if (num2 > 1)
+            if (beamCount > 1)
             {
                 // Several beams sit side by side across the opening. Placement starts at minus
                 // half the set's total width, adds the widths of the beams before this one, then
                 // adds half of this beam's width to reach its centre line. For example, widths 12
                 // and 24 give a total of 36, so the beams are centred at -18+6 = -12 and -18+12+12
                 // = +6, in the units Conv.cm returns.
-                num = (0.0 - selectedBeams.Dimensions.X) / 2.0;
+                offset = -selectedBeams.Dimensions.X / 2.0;
                 for (int i = 0; i < currentbeamIdx; i++)
                 {
-                    num += Conv.cm(selectedBeams.beams[i].Width);
+                    offset += Conv.cm(selectedBeams.beams[i].Width);
                 }
-                num += Conv.cm(beamType.Width) / 2.0;
+                offset += Conv.cm(beamType.Width) / 2.0;
             }
             else
             {
-                num = 0.0;
+                offset = 0.0;
             }
-            global::Autodesk.Revit.DB.XYZ dimensions = beamType.GetDimensions();
-            if (((Element)fi).Location is LocationPoint)
+            XYZ dimensions = beamType.GetDimensions();
+            if (fi.Location is LocationPoint)
             {
                 // The side offset is applied along Y before rotation. The later rotation by the
                 // wall angle turns it so it runs across the wall thickness.
-                global::Autodesk.Revit.DB.XYZ xyz = new global::Autodesk.Revit.DB.XYZ(0.0, num, 0.0) + basePosition;
-                (((Element)fi).Location as LocationPoint).Point = xyz + additionalTranslation;
+                XYZ position = new XYZ(0.0, offset, 0.0) + basePosition;
+                (fi.Location as LocationPoint).Point = position + additionalTranslation;
             }
             else
             {
-                double num3 = dimensions.Y;
+                double length = dimensions.Y;
                 if (hole.SelectedBeams.Name[0] == 'U')
                 {
                     // Sets whose name starts with 'U' take their length from the hole's U_lenght,
                     // converted from centimetres. For example, 150 / 30.48 = 4.92. Other sets use
                     // the beam's own Y dimension.
-                    num3 = hole.U_lenght / ImperialDutRatio(DisplayUnitType.DUT_CENTIMETERS);
+                    length = hole.U_lenght / ImperialDutRatio(DisplayUnitType.DUT_CENTIMETERS);
                 }
                 // The curve is centred on the base position, with half the length to each side,
                 // and raised by the beam's Z dimension.
-                global::Autodesk.Revit.DB.XYZ xyz2 = new global::Autodesk.Revit.DB.XYZ((0.0 - num3) / 2.0, num, dimensions.Z) + basePosition;
-                global::Autodesk.Revit.DB.XYZ xyz3 = new global::Autodesk.Revit.DB.XYZ(num3 / 2.0, num, dimensions.Z) + basePosition;
-                (((Element)fi).Location as LocationCurve).Curve = global::Autodesk.Revit.DB.Line.CreateBound(xyz2 + additionalTranslation, xyz3 + additionalTranslation);
+                XYZ start = new XYZ(-length / 2.0, offset, dimensions.Z) + basePosition;
+                XYZ end = new XYZ(length / 2.0, offset, dimensions.Z) + basePosition;
+                (fi.Location as LocationCurve).Curve = Line.CreateBound(start + additionalTranslation, end + additionalTranslation);
             }
             // Rotation is about a vertical axis through the base position, so the whole group
             // turns around the opening point rather than around the project origin.
-            global::Autodesk.Revit.DB.Line vertLine = global::Autodesk.Revit.DB.Line.CreateBound(basePosition, new global::Autodesk.Revit.DB.XYZ(basePosition.X, basePosition.Y, basePosition.Z + 1.0));
-            ((Element)fi).Location.Rotate(vertLine, rotationAngle);
-            if (((Element)fi).Location is LocationCurve)
+            Line vertLine = Line.CreateBound(basePosition, new XYZ(basePosition.X, basePosition.Y, basePosition.Z + 1.0));
+            fi.Location.Rotate(vertLine, rotationAngle);
+            if (fi.Location is LocationCurve)
             {
-                global::Autodesk.Revit.DB.Line line = (((Element)fi).Location as LocationCurve).Curve as global::Autodesk.Revit.DB.Line;
+                Line line = (fi.Location as LocationCurve).Curve as Line;
                 if (line != null)
                 {
-                    global::Autodesk.Revit.DB.XYZ endPoint = line.GetEndPoint(1);
-                    global::Autodesk.Revit.DB.XYZ endPoint2 = line.GetEndPoint(0);
+                    XYZ endPoint = line.GetEndPoint(1);
+                    XYZ startPoint = line.GetEndPoint(0);
                     // After rotation, both curve ends are pinned again to the same height (beam Z,
                     // plus base Z, plus extra Z), so the beam stays level.
                     double z = dimensions.Z + basePosition.Z + additionalTranslation.Z;
-                    endPoint = new global::Autodesk.Revit.DB.XYZ(endPoint.X, endPoint.Y, z);
-                    endPoint2 = new global::Autodesk.Revit.DB.XYZ(endPoint2.X, endPoint2.Y, z);
-                    (((Element)fi).Location as LocationCurve).Curve = global::Autodesk.Revit.DB.Line.CreateBound(endPoint, endPoint2);
+                    endPoint = new XYZ(endPoint.X, endPoint.Y, z);
+                    startPoint = new XYZ(startPoint.X, startPoint.Y, z);
+                    (fi.Location as LocationCurve).Curve = Line.CreateBound(endPoint, startPoint);
                 }
             }
             return true;
@@ -1141,14 +1126,14 @@ namespace CyveVik
         /// line-based elements give both end points. Any failure returns whatever was collected so
         /// far.
         /// </summary>
-        private static IEnumerable<global::Autodesk.Revit.DB.XYZ> GetElementPos(this Element element)
+        private static IEnumerable<XYZ> GetElementPos(this Element element)
         {
-            List<global::Autodesk.Revit.DB.XYZ> list = new List<global::Autodesk.Revit.DB.XYZ>();
+            List<XYZ> list = new List<XYZ>();
             try
             {
-                if (element is Autodesk.Revit.DB.Opening)
+                if (element is Opening)
                 {
-                    Autodesk.Revit.DB.Opening opening = element as Autodesk.Revit.DB.Opening;
+                    Opening opening = element as Opening;
                     list.AddRange(opening.BoundaryRect);
                     return list;
                 }
@@ -1158,7 +1143,7 @@ namespace CyveVik
                     list.Add((location as LocationPoint).Point);
                     return list;
                 }
-                global::Autodesk.Revit.DB.Line line = (global::Autodesk.Revit.DB.Line)((location as LocationCurve).Curve);
+                Line line = (Line)((location as LocationCurve).Curve);
                 list.Add(line.GetEndPoint(0));
                 list.Add(line.GetEndPoint(1));
                 return list;
@@ -1169,7 +1154,7 @@ namespace CyveVik
             }
         }
 
-        private static FamilySymbol FindSymbol(string rfapath, Autodesk.Revit.DB.Document _document = null, string name = null, BuiltInCategory? bic = null, Type type = null, bool first = true, params ElementFilter[] additionalFilters)
+        private static FamilySymbol FindSymbol(string rfapath, Document _document = null, string name = null, BuiltInCategory? bic = null, Type type = null, bool first = true, params ElementFilter[] additionalFilters)
         {
             FilteredElementCollector filteredElementCollector = new FilteredElementCollector(_document);
             if (bic.HasValue)
@@ -1190,7 +1175,7 @@ namespace CyveVik
                 // Case-sensitive exact match on the type name.
                 FilterValueRule filter = new FilterStringRule(provider, new FilterStringEquals(), name, true);
                 ElementParameterFilter elementParameterFilter = new ElementParameterFilter(filter);
-                filteredElementCollector.WherePasses((ElementFilter)elementParameterFilter);
+                filteredElementCollector.WherePasses(elementParameterFilter);
             }
             if (additionalFilters != null)
             {
@@ -1209,21 +1194,20 @@ namespace CyveVik
             // the retry cannot trigger another load.
             if (first && !string.IsNullOrWhiteSpace(name))
             {
-                string newName = string.Empty;
-                if (TryLoadFamily(_document, rfapath, name, out newName))
+                if (TryLoadFamily(_document, rfapath, name, out string newName))
                 {
-                    FamilySymbol familySymbol2 = FindSymbol(rfapath, _document, newName, bic, type, first: false, additionalFilters);
-                    if (((Element)familySymbol2).Name.Equals(newName))
+                    FamilySymbol loaded = FindSymbol(rfapath, _document, newName, bic, type, first: false, additionalFilters);
+                    if (loaded.Name.Equals(newName))
                     {
-                        return familySymbol2;
+                        return loaded;
                     }
-                    return (FamilySymbol)familySymbol2.Duplicate(newName);
+                    return (FamilySymbol)loaded.Duplicate(newName);
                 }
             }
             return null;
         }
 
-        private static bool TryLoadFamily(Autodesk.Revit.DB.Document _document, string rfapath, string name, out string newName)
+        private static bool TryLoadFamily(Document _document, string rfapath, string name, out string newName)
         {
             // The family file must be named after the requested type name, with ".rfa" added,
             // inside rfapath.
@@ -1236,7 +1220,7 @@ namespace CyveVik
             return false;
         }
 
-        private static Result LoadFamily(Autodesk.Revit.DB.Document _document, string familyPath)
+        private static Result LoadFamily(Document _document, string familyPath)
         {
             // A missing file is the only failure reported. If Document.LoadFamily returns false,
             // for example because the family is already loaded, this still reports Succeeded.
@@ -1244,17 +1228,15 @@ namespace CyveVik
             {
                 return Result.Failed;
             }
-            global::Autodesk.Revit.DB.Family family = null;
-            bool flag = _document.LoadFamily(familyPath, out family);
-            if (flag)
+            if (_document.LoadFamily(familyPath, out Family family))
             {
-                IEnumerable<FamilySymbol> enumerable = from x in family.GetFamilySymbolIds().Select(new Func<ElementId, Element>((ElementId x) => _document.GetElement(x))).Cast<FamilySymbol>()
+                IEnumerable<FamilySymbol> symbols = from x in family.GetFamilySymbolIds().Select(x => _document.GetElement(x)).Cast<FamilySymbol>()
                                                        select x;
                 // Makes sure the family has a type with the family's own name, duplicating the
                 // first type if none exists, so a lookup by family name finds a symbol.
-                if (!enumerable.Any((FamilySymbol x) => ((Element)x).Name == ((Element)family).Name))
+                if (!symbols.Any(x => x.Name == family.Name))
                 {
-                    FamilySymbol obj = enumerable.First().Duplicate(((Element)family).Name) as FamilySymbol;
+                    symbols.First().Duplicate(family.Name);
                 }
             }
             _document.Regenerate();
@@ -1280,12 +1262,12 @@ namespace CyveVik
                     return 0;
                 }
             }
-            ArrayList arrayList = RaportClass.RaportWalls(commandData);
-            List<RaportClass.BeamRaportItem> list = RaportClass.RaportBeams(commandData);
-            List<RaportClass.InsulationRaportItem> list2 = RaportClass.RaportInsulation(commandData);
+            ArrayList walls = RaportClass.RaportWalls(commandData);
+            List<RaportClass.BeamRaportItem> beams = RaportClass.RaportBeams(commandData);
+            List<RaportClass.InsulationRaportItem> insulation = RaportClass.RaportInsulation(commandData);
             // Insulation results are not checked. A report is still written when only insulation
             // was found, as long as walls or beams are not both null.
-            if (arrayList == null && list == null)
+            if (walls == null && beams == null)
             {
                 System.Windows.MessageBox.Show("Nie znaleziono produktow LANDAREX do zestawień.");
                 return 2;
@@ -1295,7 +1277,7 @@ namespace CyveVik
                 if (raportType == RaportType.XLS)
                 {
                     // The Excel report is filled from slbt_qt_template.xlsx in the add-in folder.
-                    RaportClass.ExcellRaport(arrayList, list, list2, Path.Combine(apppath, "slbt_qt_template.xlsx"), path);
+                    RaportClass.ExcellRaport(walls, beams, insulation, Path.Combine(apppath, "slbt_qt_template.xlsx"), path);
                 }
             }
             catch (Exception)
@@ -1306,7 +1288,7 @@ namespace CyveVik
             {
                 if (raportType == RaportType.PDF)
                 {
-                    RaportClass.PDFRaport(arrayList, list, list2, apppath, path);
+                    RaportClass.PDFRaport(walls, beams, insulation, apppath, path);
                 }
             }
             catch (Exception)
@@ -1662,9 +1644,9 @@ namespace CyveVik
 
             public int beamNumber { get; set; }
 
-            public global::Autodesk.Revit.DB.Line CoreCenter { get; set; }
+            public Line CoreCenter { get; set; }
 
-            public global::Autodesk.Revit.DB.Line WallCenter { get; set; }
+            public Line WallCenter { get; set; }
 
             public Extensions.WallStructure WallStructure { get; set; }
 
