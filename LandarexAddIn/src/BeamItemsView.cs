@@ -72,17 +72,17 @@ namespace Landarex.AddIn
         {
             foreach (DataGridViewRow row in this.dataGridView.Rows)
             {
-                HoleType ht = row.Tag as HoleType;
-                if (ht.HoleStatus == HoleType.Status.Ok)
+                HoleType hole = row.Tag as HoleType;
+                if (hole.HoleStatus == HoleType.Status.Ok)
                 {
-                    var o = row.Cells[3].Value;
-                    if (o is string)
+                    var value = row.Cells[3].Value;
+                    if (value is string)
                     {
-                        ht.SelectedBeams = ht.PossibleBeams.Where(n => n.Name == (string)o).First();
+                        hole.SelectedBeams = hole.PossibleBeams.Where(n => n.Name == (string)value).First();
                     }
-                    else if (o is BeamTypeSet)
+                    else if (value is BeamTypeSet)
                     {
-                        ht.SelectedBeams = o as BeamTypeSet;
+                        hole.SelectedBeams = value as BeamTypeSet;
                     }
                     else
                     {
@@ -92,7 +92,7 @@ namespace Landarex.AddIn
                 }
                 else
                 {
-                    ht.SelectedBeams = null;
+                    hole.SelectedBeams = null;
                 }
             }
         }

@@ -8,17 +8,17 @@ namespace Landarex.AddIn
 {
     public class HoleSelectedEventArgs : EventArgs
     {
-        private CyveVik.HoleType h;
+        private CyveVik.HoleType hole;
         public CyveVik.HoleType Hole
         {
             get
             {
-                return h;
+                return hole;
             }
         }
         public HoleSelectedEventArgs(CyveVik.HoleType hole)
         {
-            this.h = hole;
+            this.hole = hole;
         }
     }
 }

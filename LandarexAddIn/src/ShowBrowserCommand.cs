@@ -137,17 +137,17 @@ namespace Landarex.AddIn
 
                             break;
                         case LandarexFormResult.LoadMaterial:
-                            DbNode blockTypeName = app.ApplicationForm.GetFormData<DbNode>("block");
+                            DbNode block = app.ApplicationForm.GetFormData<DbNode>("block");
 
                             // Both outcomes are logged at Info level; failure to load is not reported
                             // as an error.
-                            if (CyveVik.CyveVik.LoadMaterial(commandData, blockTypeName.Name, LandarexApplication.DataDirectory))
+                            if (CyveVik.CyveVik.LoadMaterial(commandData, block.Name, LandarexApplication.DataDirectory))
                             {
-                                EventLog.Message(string.Format("Material {0} loaded", blockTypeName.Name), MessageType.Info);
+                                EventLog.Message(string.Format("Material {0} loaded", block.Name), MessageType.Info);
                             }
                             else
                             {
-                                EventLog.Message(string.Format("Material {0} not loaded", blockTypeName.Name), MessageType.Info);
+                                EventLog.Message(string.Format("Material {0} not loaded", block.Name), MessageType.Info);
                             }
 
                             break;
@@ -326,17 +326,17 @@ namespace Landarex.AddIn
 
         private void GenerateReport(object sender, EventArgs e)
         {
-            LandarexForm application = LandarexApplication.Instance.ApplicationForm;
-            string reportPath = application.GetFormData<string>("report");
+            LandarexForm form = LandarexApplication.Instance.ApplicationForm;
+            string reportPath = form.GetFormData<string>("report");
 
             // The stored integer is cast straight to the report type, so the form's values must
             // match its numbering.
-            CyveVik.CyveVik.RaportType repfromat = (CyveVik.CyveVik.RaportType)application.GetFormData<int>("repformat");
+            CyveVik.CyveVik.RaportType reportFormat = (CyveVik.CyveVik.RaportType)form.GetFormData<int>("repformat");
 
             // With no path chosen no report is written.
             if (!string.IsNullOrEmpty(reportPath))
             {
-                CyveVik.CyveVik.LandarexRaport(commandData, repfromat, reportPath, LandarexApplication.DataDirectory);
+                CyveVik.CyveVik.LandarexRaport(commandData, reportFormat, reportPath, LandarexApplication.DataDirectory);
             }
 
         }

@@ -61,8 +61,8 @@ namespace Landarex.Core
         {
             // fitler by all items
             // do not get all parameters
-            var test = items.SelectMany(pp => pp.Parameters).Where(tt => tt.Taglist.ContainsKey("-filter")).GroupBy(k => k.Name).ToDictionary(k => k.Key, k => k.Select(v => v.Value).Distinct().ToList());
-            foreach (var item in test)
+            var options = items.SelectMany(pp => pp.Parameters).Where(tt => tt.Taglist.ContainsKey("-filter")).GroupBy(k => k.Name).ToDictionary(k => k.Key, k => k.Select(v => v.Value).Distinct().ToList());
+            foreach (var item in options)
             {
                 //rebuild only filters which were not selected
                 if (!selectedFilters.ContainsKey(item.Key) || !selectedFilters[item.Key])

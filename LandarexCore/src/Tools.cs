@@ -54,7 +54,6 @@ public static class Tools
         var factor = 1 / rounding;
         // Rounds up to the next multiple of the step, given in mm, on a value in metres: value
         // 0.0812 with rounding 10 gives factor 0.1, ceil(8.12)/0.1/1000 = 0.09.
-        double result = (Math.Ceiling(value * factor * 1000) / factor) / 1000;
-        return result;
+        return (Math.Ceiling(value * factor * 1000) / factor) / 1000;
     }
 }

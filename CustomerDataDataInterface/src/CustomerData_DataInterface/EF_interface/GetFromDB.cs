@@ -28,11 +28,10 @@ namespace CustomerData_DataInterface.EF_interface
                 // Lazy loading is off in every context here, so navigation properties are not
                 // filled on access and related rows are read with explicit queries instead.
                 context1.Configuration.LazyLoadingEnabled = false;
-                ObjectResult<long?> StoredProcren = context1.p_GetNextSequence_GroupIdSeq();
+                ObjectResult<long?> sequence = context1.p_GetNextSequence_GroupIdSeq();
                 // Single throws unless the procedure returns exactly one row, and the cast to long
                 // throws if that row is null, so the method either returns a number or throws.
-                long? XRes = (long)StoredProcren.Single();
-                return XRes.Value;
+                return (long)sequence.Single();
             }
         }
 
@@ -46,9 +45,8 @@ namespace CustomerData_DataInterface.EF_interface
                 context1.Configuration.LazyLoadingEnabled = false;
                 // Same pattern as GetGroupId, drawing from the subgroup parameter sequence
                 // instead.
-                ObjectResult<long?> StoredProcren = context1.p_GetNextSequence_SubGroupParameterIdSeq();
-                long? XRes = (long)StoredProcren.Single();
-                return XRes.Value;
+                ObjectResult<long?> sequence = context1.p_GetNextSequence_SubGroupParameterIdSeq();
+                return (long)sequence.Single();
             }
         }
 
@@ -60,8 +58,7 @@ namespace CustomerData_DataInterface.EF_interface
             // Version 0 with no Id filters takes every group whose Version is 0 or more.
             // onlyCurrentList keeps only groups and their top-level subgroups, leaving their
             // Parameters and Subgroups as the constructors' empty lists.
-            var restCall = getTreeAsJson(projectName, 0, null, null, true);
-            return restCall;
+            return getTreeAsJson(projectName, 0, null, null, true);
         }
 
         /// <param name="pVersion">current version of the user, the new version is vUser+1 = Actual version</param>
@@ -72,8 +69,7 @@ namespace CustomerData_DataInterface.EF_interface
             // Only rows whose Version is at least pVersion are returned. For example, with
             // pVersion 3 and groups at versions 2, 3 and 5, the groups at 3 and 5 come back with
             // full parameters and nested subgroups.
-            var restCall = getTreeAsJson(projectName, pVersion, pGroupId, pSubGroupId, false);
-            return restCall;
+            return getTreeAsJson(projectName, pVersion, pGroupId, pSubGroupId, false);
         }
 
 
@@ -88,7 +84,7 @@ namespace CustomerData_DataInterface.EF_interface
 
                 // The Groups list starts empty, so when no group matches the JSON holds an empty
                 // Groups array rather than null.
-                ClassDefinitions.CustomerDataUpdate nClassProj = new ClassDefinitions.CustomerDataUpdate();
+                ClassDefinitions.CustomerDataUpdate update = new ClassDefinitions.CustomerDataUpdate();
                 List<Group> resultGroup = new List<Group>();
 
                 //Get GroupList
@@ -165,10 +161,10 @@ namespace CustomerData_DataInterface.EF_interface
                         tGroup.Subgroups.Add(tSubgroup);
                     }
 
-                    nClassProj.Groups.Add(tGroup);
+                    update.Groups.Add(tGroup);
                 }
 
-                return JsonConvert.SerializeObject(nClassProj);
+                return JsonConvert.SerializeObject(update);
             }
         }
 
@@ -182,9 +178,9 @@ namespace CustomerData_DataInterface.EF_interface
             // disposed here.
             List<ClassDefinitions.Param> values = new List<ClassDefinitions.Param>();
 
-            var restultList = context.SubgroupParameter.Where(s=>s.SubgroupId==pIdSubgroup).OrderBy(s=>s.Id).ToList();
+            var parameterRows = context.SubgroupParameter.Where(s=>s.SubgroupId==pIdSubgroup).OrderBy(s=>s.Id).ToList();
 
-            foreach (var rElem in restultList)
+            foreach (var rElem in parameterRows)
             {
                 ClassDefinitions.Param param = new ClassDefinitions.Param();
                 param.Name = rElem.Name;
@@ -270,7 +266,7 @@ namespace CustomerData_DataInterface.EF_interface
             {
                 context.Configuration.LazyLoadingEnabled = false;
 
-                ClassDefinitions.CustomerDataUpdate nClassProj = new ClassDefinitions.CustomerDataUpdate();
+                ClassDefinitions.CustomerDataUpdate update = new ClassDefinitions.CustomerDataUpdate();
                 List<Group> resultGroup = new List<Group>();
 
                 //Get Grouplist
@@ -307,12 +303,12 @@ namespace CustomerData_DataInterface.EF_interface
                         tGroup.Subgroups.Add(tSubgroup);
                     }
 
-                    nClassProj.Groups.Add(tGroup);
+                    update.Groups.Add(tGroup);
                 }
 
                 // The result holds only copied values, not entities, so it stays usable after the
                 // context is disposed.
-                return nClassProj;
+                return update;
             }
         }
     }

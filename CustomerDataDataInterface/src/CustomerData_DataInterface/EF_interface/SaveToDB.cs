@@ -82,14 +82,7 @@ namespace CustomerData_DataInterface.EF_interface
 
                 // Any save failure, including the validation exception that SaveContext rethrows,
                 // reaches the caller, so an import that wrote nothing is not taken for done.
-                try
-                {
-                    ContextUtil.SaveContext(_context);
-                }
-                catch (Exception)
-                {
-                    throw;
-                }
+                ContextUtil.SaveContext(_context);
             }
         }
     }

@@ -79,7 +79,7 @@ namespace CustomerData_DataInterface.EntityUtils
             iterator.MoveNext();
             // Only "true", in any letter case, turns on Windows authentication; any other text
             // means a SQL login.
-            winAuth = iterator.Current.Value.ToLower() == "true" ? true : false;
+            winAuth = iterator.Current.Value.ToLower() == "true";
             iterator = navigator.Select("root/ConnStr/UserName");
             iterator.MoveNext();
             user = iterator.Current.Value;
